@@ -159,7 +159,7 @@ public class DungeonManager : MonoBehaviour {
           }
         }
 
-        if(bossRoom == null){
+        if(bossRoom != null){
           this.GetComponent<coDungeonImplementorDinky>().BossRoom = bossRoom;
         }
         

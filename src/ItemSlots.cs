@@ -146,7 +146,7 @@ public class ItemSlots : MonoBehaviour {
   /// from any other slot, so each item occupies at most one slot.
   /// </summary>
   public void EquipConsumable(StoreItem item, int slot){
-    if(slot < 0 || slot > ITEM_MAX_SLOTS){
+    if(slot < 0 || slot >= ITEM_MAX_SLOTS){
       Debug.Log("(ItemSlots) Error: Trying to equip an item in an unusable slot("+slot+")",this);
       return;
     }

@@ -737,9 +737,7 @@ public class StoreItem : MonoBehaviour
 			}
 			else if (type == ItemType.Gem)
 			{
-				// Gem packs are credited through AddGold with gemAmount. Because of the shared
-				// call, what the gems end up as depends on Profile.
-				Profile.AddGold(gemAmount, true);
+				Profile.AddGem(gemAmount, true);
 			}
 			else
 			{

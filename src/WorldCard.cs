@@ -23,8 +23,6 @@ public class WorldCard : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 
-		// Clears every saved PlayerPrefs key, progress included, each time a card starts.
-		PlayerPrefs.DeleteAll();
 		draggablePanel = gameObject.transform.parent.parent.GetComponent<UIScrollView>();
 		dungeon = GameObject.Find("Dungeon");
 		dungeonMgr = dungeon.GetComponent<DungeonManager>();
