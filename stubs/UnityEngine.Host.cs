@@ -93,7 +93,9 @@ namespace UnityEngine
         // Destroys every scene object at once and forgets all pending work, for a clean start.
         public static void Reset()
         {
-            foreach (var g in objects.ToArray()) if (g.transform.parent == null) DestroyNow(g);
+            // Teardown can make objects (a singleton fetched in OnDisable): those go too, or they would live on unseen.
+            for (List<GameObject> roots; (roots = objects.FindAll(g => !g.destroyed && g.transform.parent == null)).Count > 0;)
+                roots.ForEach(DestroyNow);
             objects.Clear(); behaviours.Clear(); coroutines.Clear(); destroys.Clear(); assets.Clear();
             pendingScene = null;
             inFrame = false;
