@@ -166,10 +166,10 @@ public class ItemSlots : MonoBehaviour {
     }
 
     equippedItems[slot] = item;
-    // The store item's own equip state is only updated outside these three game modes.
-    if(Constants.gameMode != Constants.GAME_MODE.MAIN_DEMO &&
-       Constants.gameMode != Constants.GAME_MODE.MAIN_GAME &&
-       Constants.gameMode != Constants.GAME_MODE.OFFICIAL_INDIE){
+    // The store item's own equip state is only updated in these three game modes.
+    if(Constants.gameMode == Constants.GAME_MODE.MAIN_DEMO ||
+       Constants.gameMode == Constants.GAME_MODE.MAIN_GAME ||
+       Constants.gameMode == Constants.GAME_MODE.OFFICIAL_INDIE){
       equippedItems[slot].EquipItem(slot,false);
       equippedItems[slot].UpdateBuyButton();
     }

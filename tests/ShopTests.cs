@@ -168,11 +168,10 @@ public class ShopTests : ShopScene
         Assert.Empty(errors);
     }
 
-    // Job 3: a consumable (store in survival) goes into a slot, then each buy adds one saved charge up to its max.
+    // Job 3: a consumable goes into a slot, then each buy adds one saved charge up to its max.
     [Fact]
     public void ConsumableBuyAddsUpToMaxInItsSlot()
     {
-        Constants.gameMode = Constants.GAME_MODE.SURVIVAL;
         Profile.gold = 100;
         Slots();
         StoreItem p = Consumable("POTION_HP");
@@ -254,7 +253,7 @@ public class ShopTests : ShopScene
         a.SendMessage("BuyItem");
         Assert.Same(a, slots.equippedItems[0]);
         Assert.Equal(5f, Assert.Single(stats.modifiers).Amount);
-        a.SendMessage("BuyItem");
+        slots.SelectConsumable(a);
         slots.SendMessage("Slot3Button");
         Assert.Equal(new[] { null, null, a }, slots.equippedItems);
         Assert.Single(stats.modifiers);

@@ -357,9 +357,9 @@ public class SurvivalTests : GameTest
     }
 
     [Theory] // Equip draw job: playing equips the drawn weapon, armor, consumable (1, or 3 upgraded, slot 0) and skill (level 1, or 2 upgraded, slot 3)
-    [InlineData(false, "1", 1)]
-    [InlineData(true, "3", 2)]
-    public void PlayEquipsDrawnItems(bool upgrade, string quantity, int level)
+    [InlineData(false, 1, 1)]
+    [InlineData(true, 3, 2)]
+    public void PlayEquipsDrawnItems(bool upgrade, int quantity, int level)
     {
         Scene(M.TOURNAMENT);
         Profile.gold = 400;
@@ -369,7 +369,8 @@ public class SurvivalTests : GameTest
         tm.Replay();
         Frames(2);
         Skill skill = pc.GetComponent<SkillController>().equippedSkills[3];
-        Assert.Equal((10 + Drawn(0), 10 + Drawn(1), IconDictionary.itemIDs[Drawn(2)], quantity), (pc.weaponIndex, pc.armorIndex, slots.equippedItems[0].itemID, slots.equippedItemsQtLabel[0].text));
+        Assert.Equal((10 + Drawn(0), 10 + Drawn(1), IconDictionary.itemIDs[Drawn(2)], quantity), (pc.weaponIndex, pc.armorIndex, slots.equippedItems[0].itemID, slots.equippedItems[0].consumableCurrentQt));
+        Assert.False(PlayerPrefs.HasKey(slots.equippedItems[0].itemSlotKey)); // a drawn item's slot isn't saved
         Assert.Equal(("SKILL_" + Drawn(3), level, false), (skill.skillID, skill.currentLevel, store.gameObject.activeSelf));
         Assert.Empty(errors);
     }
