@@ -11,7 +11,7 @@ public class TutorialController : MonoBehaviour
 	public static TutorialController instance;
 	public UILabel tutorialLabel;
 
-	// The store items lent by EquipTutorialItem, given back by UnequipTutorialItems.
+	// The store items the tutorial lent with StoreItem.EquipItemTutorial, given back by UnequipTutorialItems.
 	public List<StoreItem> tutorialItems = new List<StoreItem>();
 
 	void Awake()
@@ -39,16 +39,6 @@ public class TutorialController : MonoBehaviour
 		{
 			tutorialLabel.text = Localization.Get("STR_TUTORIAL_CHEST");
 		}
-	}
-
-	/// <summary>
-	/// The tutorial's equip step: equips an item the player may not own yet and records it.
-	/// </summary>
-	public void EquipTutorialItem(StoreItem item)
-	{
-		item.EquipItemTutorial();
-		tutorialItems.Add(item);
-		Constants.tutorialItemEquiped = true;
 	}
 
 	public void UnequipTutorialItems()

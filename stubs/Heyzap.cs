@@ -48,7 +48,6 @@ namespace Heyzap
         public static bool IsAvailable(string tag) { return ads.IsAvailable(tag); }
         public static void SetDisplayListener(Action<string, string> listener) { ads.listener = listener; }
         public static void ShowWithOptions(HZShowOptions options) { ads.Show(options.Tag); }
-        public static void Show() { ads.Show("default"); }
     }
 
     public static class HZIncentivizedAd
@@ -58,6 +57,5 @@ namespace Heyzap
         public static bool IsAvailable(string tag) { return ads.IsAvailable(tag); }
         public static void SetDisplayListener(Action<string, string> listener) { ads.listener = listener; }
         public static void ShowWithOptions(HZShowOptions options) { ads.Show(options.Tag); }
-        public static void Show() { ads.Show("default"); }
     }
 }
