@@ -25,7 +25,6 @@ namespace Prime31
         public static readonly Dictionary<string, long> scores = new Dictionary<string, long>();
         public static readonly Dictionary<string, int> events = new Dictionary<string, int>();
         public static readonly Dictionary<string, int> achievementSteps = new Dictionary<string, int>();
-        public static readonly HashSet<string> unlockedAchievements = new HashSet<string>();
 
         public static void authenticate()
         {
@@ -56,7 +55,6 @@ namespace Prime31
 
         public static void incrementEvent(string eventId, int steps) { Add(events, eventId, steps); }
         public static void incrementAchievement(string id, int steps) { Add(achievementSteps, id, steps); }
-        public static void unlockAchievement(string id) { unlockedAchievements.Add(id); }
 
         static void Add(Dictionary<string, int> counts, string id, int steps)
         {

@@ -249,7 +249,7 @@ namespace UnityEngine
         // New objects and new component instances (their constructors and field initialisers run).
         static GameObject CloneTree(GameObject s, Transform parent, Dictionary<Object, Object> map)
         {
-            var g = new GameObject(s.name) { tag = s.tag, layer = s.layer, activeSelf = s.activeSelf };
+            var g = new GameObject(s.name) { tag = s.tag, activeSelf = s.activeSelf };
             var t = g.transform;
             map[s] = g;
             map[s.transform] = t;

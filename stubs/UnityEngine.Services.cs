@@ -27,8 +27,7 @@ namespace UnityEngine
                     foreach (var p in File.ReadAllLines(path).Select(l => l.Split('\t')).Where(p => p.Length == 3))
                     {
                         var v = Regex.Unescape(p[2]);
-                        data[Regex.Unescape(p[1])] = p[0] == "int" ? int.Parse(v, CultureInfo.InvariantCulture)
-                            : p[0] == "float" ? float.Parse(v, CultureInfo.InvariantCulture) : v;
+                        data[Regex.Unescape(p[1])] = p[0] == "int" ? int.Parse(v, CultureInfo.InvariantCulture) : v;
                     }
                 return data;
             }
@@ -37,17 +36,15 @@ namespace UnityEngine
         static string Escape(string s) => s.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n").Replace("\r", "\\r");
 
         public static int GetInt(string key, int defaultValue = 0) => Data.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => Data.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Data.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
         public static void SetInt(string key, int value) => Data[key] = value;
-        public static void SetFloat(string key, float value) => Data[key] = value;
         public static void SetString(string key, string value) => Data[key] = value;
         public static bool HasKey(string key) => Data.ContainsKey(key);
         public static void DeleteKey(string key) => Data.Remove(key);
         public static void DeleteAll() => Data.Clear();
 
         public static void Save() => File.WriteAllLines(path, Data.Select(kv =>
-            (kv.Value is int ? "int" : kv.Value is float ? "float" : "string") + "\t" + Escape(kv.Key) + "\t" +
+            (kv.Value is int ? "int" : "string") + "\t" + Escape(kv.Key) + "\t" +
             Escape(Convert.ToString(kv.Value, CultureInfo.InvariantCulture))));
 
         // Forgets the in-memory copy, so the next use reads the file again (a restart).
@@ -143,9 +140,8 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public bool isPlaying { get; private set; }
-        public void Play() => isPlaying = true;
-        public void PlayOneShot(AudioClip clip) => isPlaying = true;
+        public void Play() { }
+        public void PlayOneShot(AudioClip clip) { }
     }
 
     // Play(state) takes effect the next frame; normalizedTime is the scaled time since Play over clipLength.

@@ -84,6 +84,6 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width = 1280, height = 720;
+        public static int width = 1280;
     }
 }

@@ -45,7 +45,6 @@ namespace UnityEngine
         internal bool prefab, dying, dontDestroy;
 
         public string tag = "Untagged";
-        public int layer;
         public Transform transform { get; }
         public GameObject gameObject => this;
         public bool activeSelf { get; internal set; } = true;
@@ -142,7 +141,6 @@ namespace UnityEngine
         }
 
         public static GameObject FindWithTag(string tag) => Host.objects.Find(g => g.tag == tag && g.activeInHierarchy);
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
     }
 
     public class Component : Object
