@@ -19,8 +19,6 @@ public class BootWorldTests : GameTest
         PlayGameServices.shown.Clear();
     }
 
-    static void Set(object o, string field, object value) =>
-        o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(o, value);
 
     static void Boot()
     {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using Yoonity;
@@ -65,6 +66,12 @@ public abstract class GameTest : IDisposable
     protected static void Frames(int count, float seconds = 1f / 30)
     {
         for (int i = 0; i < count; i++) Host.Frame(seconds);
+    }
+
+    /// <summary>Sets a field the scene sets, private [SerializeField] ones too.</summary>
+    protected static void Set(object o, string field, object value)
+    {
+        o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(o, value);
     }
 
     /// <summary>A world definition as the scene hands it to DungeonManager.</summary>

@@ -30,7 +30,6 @@ public abstract class ShopScene : GameTest
     }
 
     const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
-    protected static void Set(object o, string f, object v) { o.GetType().GetField(f, Private).SetValue(o, v); }
     protected static T Get<T>(object o, string f) { return (T)o.GetType().GetField(f, Private).GetValue(o); }
     protected static T On<T>(T c) where T : Component { c.gameObject.SetActive(true); return c; }
 

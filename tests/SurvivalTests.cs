@@ -142,8 +142,6 @@ public class SurvivalTests : GameTest
         return t == typeof(GameObject) ? go : t == typeof(Transform) ? go.transform : go.AddComponent(t);
     }
 
-    static void Set(object o, string field, object value) => o.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(o, value);
-
     static void Until(Func<bool> done)
     {
         for (int i = 0; i < 900 && !done(); i++) Host.Frame(0.1f);
