@@ -83,6 +83,7 @@ public class PlayServicesMenuControl : MonoBehaviour {
             SignOut();
             return;
         }
+        Prime31.PlayGameServices.authenticate();
 
     }
 	
@@ -194,9 +195,11 @@ public class PlayServicesMenuControl : MonoBehaviour {
 		Prime31.GPGManager.userSignedOutEvent += userSignedOutEvent;
 
 	}
+	void OnDestroy(){
+		RemoveListener();
+	}
 	/// <summary>
-	/// Public so the owner can unhook the static GPGManager events; while they stay hooked, these
-	/// handlers still run after this object is destroyed.
+	/// Unhooks the static GPGManager events, so that these handlers don't run after this object is destroyed.
 	/// </summary>
 	public void RemoveListener(){
 		if(debug) print(" === Listeners Removed ===");

@@ -17,6 +17,8 @@ public class TutorialController : MonoBehaviour
 	void Awake()
 	{
 		instance = this;
+		// The tutorial is the first game, the one InitPlugins sends to "dungeon 1".
+		tutorialOn = PlayerPrefs.GetInt(Constants.FIRST_GAME_KEY, 0) == 0;
 	}
 
 	public void ShowTutorial(int step)

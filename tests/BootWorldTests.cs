@@ -253,17 +253,13 @@ public class BootWorldTests : GameTest
     [Fact]
     public void BossTeleportMovesPlayerAfterFadeThenShowsTutorial()
     {
-        TutorialController.tutorialOn = true;
         Globals globals = MainCamera();
         GameObject map = Make("_MapCamera");
         map.transform.position = new Vector3(1, 30, 2);
         GameObject player = Make("warrior_opt");
         player.tag = "Player";
         Collider body = player.AddComponent<Collider>();
-        GameObject tutorial = Make("Tutorial", active: false);
-        UILabel tutorialLabel = Add<UILabel>("TutorialLabel");
-        tutorial.AddComponent<TutorialController>().tutorialLabel = tutorialLabel;
-        tutorial.SetActive(true);
+        UILabel tutorialLabel = Tutorial().tutorialLabel;
         TweenColor fade = Make("ScreenFade").AddComponent<TweenColor>();
         fade.duration = 0.5f;
         Dungeon().LoadWorldsXML();
@@ -287,21 +283,43 @@ public class BootWorldTests : GameTest
         Assert.Empty(errors);
     }
 
-    // Job 4: each stairs event is sent once, and only while the tutorial is on.
+    static TutorialController Tutorial()
+    {
+        GameObject tutorial = Make("Tutorial", active: false);
+        TutorialController controller = tutorial.AddComponent<TutorialController>();
+        controller.tutorialLabel = Add<UILabel>("TutorialLabel");
+        tutorial.SetActive(true);
+        return controller;
+    }
+
+    // Job 4: in the first game each stairs event is sent once and the tutorial's steps show; after it, neither.
     [Fact]
-    public void StairsEventsSentOnceWhileTutorialOn()
+    public void StairsEventsSentOnceInFirstGameOnly()
     {
         const string open = "YOUR_PLAY_EVENT_ID_STAIRS_DISCOVERED", closed = "YOUR_PLAY_EVENT_ID_STAIRS_CLOSED";
-        PlayGameServices.authenticate();
         int Count(string id) => PlayGameServices.events.TryGetValue(id, out int n) ? n : 0;
+        Boot();
+        Frames(1);
+        Assert.Equal("dungeon 1", SceneManager.GetActiveScene().name);
         int open0 = Count(open), closed0 = Count(closed);
+        TutorialController tutorial = Tutorial();
         StairsExit2 stairs = Add<StairsExit2>("StairsExit");
-        stairs.SendMessage("SendEventStairs", true);
-        stairs.SendMessage("SendEventStairs", false);
-        Assert.Equal(new[] { open0, closed0 }, new[] { Count(open), Count(closed) });
-        TutorialController.tutorialOn = true;
         foreach (bool opened in new[] { true, true, false, false }) stairs.SendMessage("SendEventStairs", opened);
         Assert.Equal(new[] { open0 + 1, closed0 + 1 }, new[] { Count(open), Count(closed) });
+        tutorial.ShowTutorial(1);
+        Assert.Equal(Localization.Get("STR_TUTORIAL_1"), tutorial.tutorialLabel.text);
+
+        MainCamera().LoadMainMenu();
+        Frames(1);
+        Boot();
+        Frames(1);
+        tutorial = Tutorial();
+        stairs = Add<StairsExit2>("StairsExit");
+        foreach (bool opened in new[] { true, false }) stairs.SendMessage("SendEventStairs", opened);
+        Assert.Equal(new[] { open0 + 1, closed0 + 1 }, new[] { Count(open), Count(closed) });
+        tutorial.ShowTutorial(2);
+        Assert.Equal(1, PlayerPrefs.GetInt(Constants.TUTORIAL_KEY));
+        Assert.Null(tutorial.tutorialLabel.text);
         Assert.Empty(errors);
     }
 
@@ -330,7 +348,8 @@ public class BootWorldTests : GameTest
         Assert.Empty(errors);
     }
 
-    // Job 6: the menu buttons follow the sign-in events; SignIn while signed in asks to confirm and Yes signs out.
+    // Job 6: the menu buttons follow the sign-in events; SignIn while signed in asks to confirm and Yes signs out, while
+    // signed out it signs in; a destroyed menu's handlers no longer run.
     [Fact]
     public void ServicesMenuFollowsSignInAndConfirmsSignOut()
     {
@@ -340,28 +359,35 @@ public class BootWorldTests : GameTest
         control.buttons = new[] { achievements, auth };
         menu.SetActive(true);
         Frames(1);
-        try
-        {
-            Assert.False(achievements.GetComponent<UIButton>().enabled);
-            Assert.Equal("games_controller", Icon(auth));
-            PlayGameServices.authenticate();
-            Assert.True(achievements.GetComponent<UIButton>().enabled);
-            Assert.Equal("games_controller_grey", Icon(auth));
-            Assert.True(QuestsManager.instance.active);
+        Assert.False(achievements.GetComponent<UIButton>().enabled);
+        Assert.Equal("games_controller", Icon(auth));
+        PlayGameServices.authenticate();
+        Assert.True(achievements.GetComponent<UIButton>().enabled);
+        Assert.Equal("games_controller_grey", Icon(auth));
+        Assert.True(QuestsManager.instance.active);
 
-            menu.SendMessage("SignIn");
-            PopUpManager popup = PopUpManager.GetInstance();
-            Assert.Equal(PopUpManager.PopUpButtons.YesNo, popup.buttons);
-            Assert.Equal(Localization.Get("STR_PGS_OUT_CONFIRM"), popup.text);
-            Assert.True(PlayGameServices.isSignedIn());
-            popup.YesButton();
-            Assert.False(PlayGameServices.isSignedIn());
-            Assert.False(achievements.GetComponent<UIButton>().enabled);
-            Assert.Equal("games_controller", Icon(auth));
-            Assert.False(QuestsManager.instance.active);
-            Assert.Empty(errors);
-        }
-        finally { control.RemoveListener(); }
+        menu.SendMessage("SignIn");
+        PopUpManager popup = PopUpManager.GetInstance();
+        Assert.Equal(PopUpManager.PopUpButtons.YesNo, popup.buttons);
+        Assert.Equal(Localization.Get("STR_PGS_OUT_CONFIRM"), popup.text);
+        Assert.True(PlayGameServices.isSignedIn());
+        popup.YesButton();
+        Assert.False(PlayGameServices.isSignedIn());
+        Assert.False(achievements.GetComponent<UIButton>().enabled);
+        Assert.Equal("games_controller", Icon(auth));
+        Assert.False(QuestsManager.instance.active);
+
+        menu.SendMessage("SignIn");
+        Assert.True(PlayGameServices.isSignedIn());
+        Assert.True(achievements.GetComponent<UIButton>().enabled);
+        Assert.Equal("games_controller_grey", Icon(auth));
+
+        UISprite authIcon = auth.GetComponentInChildren<UISprite>();
+        UnityEngine.Object.Destroy(menu);
+        Frames(1);
+        PlayGameServices.signOut();
+        Assert.Equal("games_controller_grey", authIcon.spriteName);
+        Assert.Empty(errors);
     }
 
     // Job 6 rule: LeaderBoard submits kills and gold only above what was last submitted, then shows the boards.

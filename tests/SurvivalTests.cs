@@ -19,10 +19,12 @@ public class SurvivalTests : GameTest
     ItemSlots slots;
     TournamentItemCard[] cards = new TournamentItemCard[4];
 
-    // The survival scene: every object the survival, tournament and store scripts look up, awake together.
+    // The survival scene, reached from the menu after the first game: every object the survival, tournament and store
+    // scripts look up, awake together.
     void Scene(M mode)
     {
         Constants.gameMode = mode;
+        PlayerPrefs.SetInt(Constants.FIRST_GAME_KEY, 1);
         GameObject root = Make("Scene", null, false);
         DungeonManager dm = Add<DungeonManager>("Dungeon", root);
         dm.gameObject.AddComponent<coDungeonImplementorDinky>();
