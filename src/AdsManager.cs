@@ -10,6 +10,14 @@ public static class AdsManager
         HZInterstitialAd.ShowWithOptions(m_options);
     }
 
+    /// <summary>Shows the rewarded video; its listener in InitPlugins reports a completed view.</summary>
+    public static void ShowRewardedAds()
+    {
+        HZShowOptions m_options = new HZShowOptions();
+        m_options.Tag = Constants.HZTAG_REWARDED;
+        HZIncentivizedAd.ShowWithOptions(m_options);
+    }
+
     /// <summary>A rewarded video was watched to the end: the free chest on screen pays double.</summary>
     public static void OnRewardedWatched()
     {

@@ -390,6 +390,14 @@ public class FreeChestUI : Singleton<FreeChestUI>
     }
 
     /// <summary>
+    /// The double rewards button: a watched video doubles the drops of the next opening.
+    /// </summary>
+    public void DoubleRewards()
+    {
+        AdsManager.ShowRewardedAds();
+    }
+
+    /// <summary>
     /// Nexts the reward.
     /// </summary>
     /// <returns><c>true</c>, if reward was nexted, <c>false</c> otherwise.</returns>

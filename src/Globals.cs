@@ -20,6 +20,11 @@ public class Globals : MonoBehaviour
   public List<GameObject> enemiesPool = new List<GameObject>();
   public int chests;
 
+  // The labels show the purse loaded at boot from the scene's start, not only after it changes.
+  void Start() {
+    UpdateGoldUI();
+  }
+
   public void UpdateGoldUI() {
     goldLabel.text = Profile.gold.ToString();
     gemLabel.text = Profile.gems.ToString();

@@ -144,7 +144,7 @@ namespace UnityEngine
         public void PlayOneShot(AudioClip clip) { }
     }
 
-    // Play(state) takes effect the next frame; normalizedTime is the scaled time since Play over clipLength.
+    // Play(state) takes effect the next frame; normalizedTime is the unscaled time since Play over clipLength (the UI animates while paused).
     public class Animator : Behaviour
     {
         public float clipLength = 1f;
@@ -154,11 +154,11 @@ namespace UnityEngine
 
         void Promote() { if (next != null && Time.frameCount > nextFrame) { state = next; since = nextSince; next = null; } }
 
-        public void Play(string stateName) { Promote(); next = stateName; nextSince = Time.time; nextFrame = Time.frameCount; }
+        public void Play(string stateName) { Promote(); next = stateName; nextSince = Time.realtimeSinceStartup; nextFrame = Time.frameCount; }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             Promote();
-            return new AnimatorStateInfo(state, (Time.time - since) / clipLength);
+            return new AnimatorStateInfo(state, (Time.realtimeSinceStartup - since) / clipLength);
         }
         public bool IsInTransition(int layerIndex) => false;
     }

@@ -20,17 +20,6 @@ public class BootWorldTests : GameTest
     }
 
 
-    static void Boot()
-    {
-        GameObject boot = Make("InitPlugins", active: false);
-        InitPlugins init = boot.AddComponent<InitPlugins>();
-        init.intro = Make("intro");
-        init.introLabel = Add<UILabel>("introLabel");
-        init.introTapLabel = Make("introTapLabel");
-        init.loading = Make("loading", active: false);
-        boot.SetActive(true);
-    }
-
     static DungeonManager Dungeon()
     {
         GameObject go = Make("Dungeon", active: false);
@@ -51,7 +40,10 @@ public class BootWorldTests : GameTest
         GameObject cam = Make("_Main Camera");
         cam.tag = "MainCamera";
         cam.AddComponent<Camera>();
-        return cam.AddComponent<Globals>();
+        Globals globals = cam.AddComponent<Globals>();
+        globals.goldLabel = Add<UILabel>("gold");
+        globals.gemLabel = Add<UILabel>("gems");
+        return globals;
     }
 
     static LevelButton[] Levels(GameObject grid, bool button2)

@@ -74,6 +74,18 @@ public abstract class GameTest : IDisposable
         o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(o, value);
     }
 
+    /// <summary>The boot scene: InitPlugins wakes, and its Start loads the first scene on the next frame.</summary>
+    protected static void Boot()
+    {
+        GameObject boot = Make("InitPlugins", active: false);
+        InitPlugins init = boot.AddComponent<InitPlugins>();
+        init.intro = Make("intro");
+        init.introLabel = Add<UILabel>("introLabel");
+        init.introTapLabel = Make("introTapLabel");
+        init.loading = Make("loading", active: false);
+        boot.SetActive(true);
+    }
+
     /// <summary>A world definition as the scene hands it to DungeonManager.</summary>
     protected static TextAsset World(string file)
     {

@@ -16,6 +16,12 @@ public abstract class ShopScene : GameTest
     {
         Profile.levelHasStarted = false;
         Random.InitState(7);
+        Scene();
+    }
+
+    /// <summary>The objects every shop scene has: the globals with the purse labels, and the player.</summary>
+    protected void Scene()
+    {
         GameObject cam = Make("_Main Camera");
         cam.AddComponent<Camera>();
         globals = cam.AddComponent<Globals>();

@@ -12,12 +12,16 @@ public class ShopTests : ShopScene
         return s.GetComponentsInChildren<UIButtonState>(true).Where(b => b.isEnabled).Select(b => b.gameObject).ToArray();
     }
 
-    // Job 1: a section lights only its button; NextButton goes items -> skills -> play.
+    // Job 1: the purse shows on opening; a section lights only its button; NextButton goes items -> skills -> play.
     [Fact]
     public void StoreSwitchesSectionsAndNextButtonStartsPlay()
     {
+        PlayerPrefs.SetInt("gold", 470);
+        PlayerPrefs.SetInt("gems", 23);
+        Profile.LoadInventory();
         Store s = Shop();
         Frames(1);
+        Assert.Equal(new[] { "470", "23" }, new[] { globals.goldLabel.text, globals.gemLabel.text });
         s.ShowItemStoreAndSnapToWeapons();
         Assert.Equal(new[] { s.ButtonWeapons }, Lit(s));
         Assert.True(s.itemStore.activeSelf && !s.skillStore.activeSelf);
@@ -262,12 +266,19 @@ public class ShopTests : ShopScene
         Assert.Empty(errors);
     }
 
-    // Job 5 and rule: no charge, no chest; with one, opening spends it and pays the roll (doubled after a video), each tap shows the next reward, the last closes.
+    // Job 5 and rule: no charge, no chest; with one, opening spends it and pays the roll (doubled after the double-rewards
+    // video), each tap shows the next reward, the last closes; all while the store keeps the game paused.
     [Theory]
     [InlineData(false)]
     [InlineData(true)]
     public void FreeChestPaysAndStepsThroughRewards(bool video)
     {
+        if (video)
+        {
+            Boot();
+            Frames(1);
+            Scene();
+        }
         Slots();
         Consumable("POTION_HP");
         Consumable("POTION_MANA");
@@ -277,7 +288,8 @@ public class ShopTests : ShopScene
         Assert.False(chest.inScreen);
         GameTimerManager.instance.GetTimer("freeChest").Add(1);
         chest.Display(true);
-        if (video) AdsManager.OnRewardedWatched();
+        Time.timeScale = 0f;
+        if (video) chest.SendMessage("DoubleRewards");
         List<string> counters = new List<string>();
         List<string> shown = Taps(chest, counters);
         int f = video ? 2 : 1;
