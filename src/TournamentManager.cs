@@ -22,6 +22,12 @@ public class TournamentManager : MonoBehaviour {
         this.isTournamentReset = false;
     }
 
+    // The scene starts on the pre-run screen.
+    private void Start()
+    {
+        TournamentReset();
+    }
+
     private void Init()
     {
         this.survivalMgr.PrepareSurvival();

@@ -22,7 +22,7 @@ public class TournamentStore : MonoBehaviour
 
 	/// <summary>
 	/// A draw locked from an earlier session is kept (EquipDraw.Init restores it and shows the
-	/// play button); otherwise a fresh draw is prepared.
+	/// play button); otherwise a fresh draw is prepared. The prepared screen is shown.
 	/// </summary>
 	public void Init()
 	{
@@ -34,6 +34,7 @@ public class TournamentStore : MonoBehaviour
 			equipDraw.PrepareDraw();
 		}
 		equipDraw.Init();
+		gameObject.SetActive(true);
 	}
 
 	public void ShowTournamentStoreTab(TOURNAMENT_STORE_TABS tab)

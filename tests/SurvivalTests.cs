@@ -20,7 +20,7 @@ public class SurvivalTests : GameTest
     TournamentItemCard[] cards = new TournamentItemCard[4];
 
     // The survival scene, reached from the menu after the first game: every object the survival, tournament and store
-    // scripts look up, awake together.
+    // scripts look up, awake together, then started.
     void Scene(M mode)
     {
         Constants.gameMode = mode;
@@ -68,6 +68,8 @@ public class SurvivalTests : GameTest
         draw.itemCards = cards;
         draw.weapons = Items(T.Weapon);
         draw.armors = Items(T.Armor);
+        pc.weapons = ByIndex(draw.weapons);
+        pc.armors = ByIndex(draw.armors);
         draw.consumables = Items(T.Consumable);
         draw.skills = Items(T.Skill);
         Fill(draw);
@@ -86,6 +88,7 @@ public class SurvivalTests : GameTest
         foreach (string enemy in new[] { "Skeleton", "Goblin", "Orc", "BossOrc" })
             Host.Register("Prefabs/" + enemy, Add<Enemy>(enemy).gameObject);
         root.SetActive(true);
+        Frames(1);
     }
 
     // Two store cards of a type, laid out as EquipDraw and TournamentItemCard read them; inactive, so they never Start.
@@ -144,6 +147,14 @@ public class SurvivalTests : GameTest
         return t == typeof(GameObject) ? go : t == typeof(Transform) ? go.transform : go.AddComponent(t);
     }
 
+    // The player's table of weapon or armor objects, by the store items' indexes.
+    static ItemBuffs[] ByIndex(GameObject[] items)
+    {
+        ItemBuffs[] byIndex = new ItemBuffs[12];
+        foreach (StoreItem item in items.Select(i => i.GetComponentInChildren<StoreItem>(true))) byIndex[item.itemIndex] = item.itemObject.GetComponent<ItemBuffs>();
+        return byIndex;
+    }
+
     static void Until(Func<bool> done)
     {
         for (int i = 0; i < 900 && !done(); i++) Host.Frame(0.1f);
@@ -157,9 +168,16 @@ public class SurvivalTests : GameTest
 
     void Start(int wave = -1)
     {
-        sm.PrepareSurvival();
         if (wave >= 0) sm.currentWaveIndex = wave;
         sm.Init();
+        Until(() => sm.state == ENEMIES);
+    }
+
+    // The pre-run screen's draw (free, or the locked one) and play, until the first wave's enemies come.
+    void Play()
+    {
+        if (!store.playButton.activeSelf) Draw();
+        tm.SendMessage("Replay");
         Until(() => sm.state == ENEMIES);
     }
 
@@ -179,7 +197,6 @@ public class SurvivalTests : GameTest
     public void WaveSpawnsPaysAndShowsPostWaveScreen()
     {
         Scene(M.SURVIVAL);
-        sm.PrepareSurvival();
         Assert.Equal(24, sm.waves.Count);
         sm.currentWaveIndex = 7;
         sm.Init();
@@ -236,11 +253,12 @@ public class SurvivalTests : GameTest
             (Profile.gold, sm.EndSurvivalScreen.activeSelf, sm.state, sm.remainingRevives, Time.timeScale));
     }
 
-    [Fact] // Survival job: RetryButton revives the player at the spawn point and prepares a new run from the first wave
+    [Fact] // Survival job: RetryButton revives the player at the spawn point and shows the pre-run screen, whose play starts wave 1
     public void RetryStartsAgain()
     {
         Scene(M.SURVIVAL);
-        Start();
+        Play();
+        Assert.False(store.gameObject.activeSelf);
         Kill(2);
         sm.SendMessage("PlayerKilled");
         pc.dead = true;
@@ -248,7 +266,8 @@ public class SurvivalTests : GameTest
         sm.SendMessage("RetryButton");
         Assert.Equal((false, false, 1f, 1, 0, 3), (sm.EndSurvivalScreen.activeSelf, pc.dead, Time.timeScale, sm.currentWaveIndex, sm.totalEnemiesKilled, sm.remainingRevives));
         Assert.Equal(new Vector3(0, 0, -5), pc.transform.position);
-        sm.Init();
+        Assert.True(store.gameObject.activeSelf && store.rewardsTab.activeSelf);
+        Play();
         Until(() => Active().Length == 1);
         Assert.Empty(errors);
     }
@@ -282,19 +301,25 @@ public class SurvivalTests : GameTest
         Assert.Empty(errors);
     }
 
-    [Theory] // Tournament job: TournamentEnd saves one more game, unlocks the draw and resets the store; only the tutorial tournament pays (others reward)
+    [Theory] // Tournament job: a round's end (TournamentEnd) saves one more game, unlocks the draw and shows the reset store, whose play starts the
+             // next round with the new draw's stats alone (the upgraded weapon's go); only the tutorial tournament pays (others reward)
     [InlineData(M.TOURNAMENT, 0)]
     [InlineData(M.TutorialTournament, 100)]
     public void TournamentEndCountsGameAndResetsStore(M mode, int gold)
     {
         PlayerPrefs.SetInt(Games, 2);
         Scene(mode);
-        sm.PrepareSurvival();
+        Profile.gold = 100;
         Draw();
-        tm.TournamentEnd();
+        draw.SendMessage("UpgradeWeaponButton");
+        Play();
+        sm.SendMessage("PlayerKilled");
+        Assert.True(store.gameObject.activeSelf);
         Assert.Equal((3, 0, false, "Draw", 1f, true), (PlayerPrefs.GetInt(Games), PlayerPrefs.GetInt(Locked), store.playButton.activeSelf, draw.drawButtonLabel.text, cards[0].questionLabel.alpha, store.rewardsTab.activeSelf));
         Assert.Equal("Special reward: 3/5 games", store.rewardsScreen.specialTitleLabel.text);
         Assert.Equal((gold, gold > 0), (Profile.gold, PopUpManager.GetInstance().shown));
+        Play();
+        Assert.Equal((Constants.TOURNAMENT_STARTING_WAVE, 2), (sm.currentWaveIndex, pc.GetComponent<StatController>().modifiers.Count));
         Assert.Empty(errors);
     }
 
@@ -317,7 +342,6 @@ public class SurvivalTests : GameTest
     {
         Scene(M.TOURNAMENT);
         Profile.gems = 2;
-        sm.PrepareSurvival();
         Assert.Equal(("Draw", false), (draw.drawButtonLabel.text, store.playButton.activeSelf));
         Draw();
         Assert.Equal((2, true, 1, "Draw again", "2", "icon_gem"), (Profile.gems, store.playButton.activeSelf, PlayerPrefs.GetInt(Locked), draw.drawButtonLabel.text, draw.drawButtonCost.text, draw.drawButtonCurrency.spriteName));
@@ -335,7 +359,6 @@ public class SurvivalTests : GameTest
         for (int i = 0; i < 4; i++) PlayerPrefs.SetInt(Constants.TOURNAMENT_DRAWN_ITEM_BASE_KEY + i, 1);
         Scene(M.TOURNAMENT);
         Profile.gems = 2;
-        sm.PrepareSurvival();
         Assert.Equal((true, "Weapon_1", "Armor_1", "Draw again"), (store.playButton.activeSelf, cards[0].itemNameLabel.text, cards[1].itemNameLabel.text, draw.drawButtonLabel.text));
         Draw();
         Assert.Equal(0, Profile.gems);
@@ -347,7 +370,6 @@ public class SurvivalTests : GameTest
         Scene(M.TOURNAMENT);
         Profile.gold = 250;
         Profile.gems = 2;
-        sm.PrepareSurvival();
         Draw();
         foreach (string button in new[] { "Weapon", "Weapon", "Consumable", "Armor" }) draw.SendMessage("Upgrade" + button + "Button");
         Assert.Equal(new[] { true, false, true, false }, draw.upgrades);
@@ -356,22 +378,23 @@ public class SurvivalTests : GameTest
         Assert.Equal(2, Profile.gems);
     }
 
-    [Theory] // Equip draw job: playing equips the drawn weapon, armor, consumable (1, or 3 upgraded, slot 0) and skill (level 1, or 2 upgraded, slot 3)
+    [Theory] // Equip draw job: playing equips the drawn weapon and armor with their stats (level 0, or 1 upgraded), consumable (1, or 3
+             // upgraded, slot 0) and skill (level 1, or 2 upgraded, slot 3)
     [InlineData(false, 1, 1)]
     [InlineData(true, 3, 2)]
     public void PlayEquipsDrawnItems(bool upgrade, int quantity, int level)
     {
         Scene(M.TOURNAMENT);
         Profile.gold = 400;
-        sm.PrepareSurvival();
         Draw();
-        if (upgrade) foreach (T type in new[] { T.Weapon, T.Armor, T.Consumable, T.Skill }) draw.SendMessage("Upgrade" + type + "Button");
+        if (upgrade) foreach (T type in new[] { T.Weapon, T.Consumable, T.Skill }) draw.SendMessage("Upgrade" + type + "Button");
         tm.Replay();
         Frames(2);
         Skill skill = pc.GetComponent<SkillController>().equippedSkills[3];
         Assert.Equal((10 + Drawn(0), 10 + Drawn(1), IconDictionary.itemIDs[Drawn(2)], quantity), (pc.weaponIndex, pc.armorIndex, slots.equippedItems[0].itemID, slots.equippedItems[0].consumableCurrentQt));
         Assert.False(PlayerPrefs.HasKey(slots.equippedItems[0].itemSlotKey)); // a drawn item's slot isn't saved
         Assert.Equal(("SKILL_" + Drawn(3), level, false), (skill.skillID, skill.currentLevel, store.gameObject.activeSelf));
+        Assert.Equal(new float[] { upgrade ? 8 : 5, 5 }, pc.GetComponent<StatController>().modifiers.Select(m => m.Amount));
         Assert.Empty(errors);
     }
 
@@ -380,7 +403,6 @@ public class SurvivalTests : GameTest
     {
         Scene(M.TOURNAMENT);
         Profile.gold = 100;
-        sm.PrepareSurvival();
         TournamentItemCard weapon = cards[0];
         Assert.Equal(("Weapon", 1f, false, "UPGRADE", "100", "icon_coin"), (weapon.itemNameLabel.text, weapon.questionLabel.alpha, weapon.itemCard.activeSelf, weapon.upgradeButtonLabel.text, weapon.upgradeButtonCost.text, weapon.upgradeButtonCurrency.spriteName));
         Draw();
@@ -397,7 +419,6 @@ public class SurvivalTests : GameTest
     public void SurvivalRewardsTable()
     {
         Scene(M.SURVIVAL);
-        sm.PrepareSurvival();
         RewardsScreen r = store.rewardsScreen;
         Assert.Equal((true, false, "Survival rewards"), (r.survivalRewards.activeSelf, r.tournamentRewards.activeSelf, r.titleLabel.text));
         Assert.Equal(new[] { "Wave 8", "5", "Wave 16", "10", "Wave 24", "20" }, new[] { r.wave8Label, r.wave8Prize, r.wave16Label, r.wave16Prize, r.wave24Label, r.wave24Prize }.Select(l => l.text));
@@ -411,7 +432,6 @@ public class SurvivalTests : GameTest
     {
         PlayerPrefs.SetInt(Games, games);
         Scene(M.TOURNAMENT);
-        sm.PrepareSurvival();
         RewardsScreen r = store.rewardsScreen;
         Assert.Equal(("500", "100", before, games == 5), (r.winnerRewardLabel.text, r.othersRewardLabel.text, r.specialTitleLabel.text, r.specialButton.activeSelf));
         r.SendMessage("SpecialButton");
