@@ -82,8 +82,6 @@ public class TournamentItemCard : MonoBehaviour
     private void UpdateStats(ItemBuffs buffs, StoreItem.ItemType itemType, bool upgraded)
 	{
         int statCount = buffs.buffsByLevel.Length;
-		// Extra slots are hidden but never shown again. A card that later gets an item with more
-		// stats keeps those slots hidden.
 		for (int i = 0; i < this.statList.childCount; i++) {
 			Transform statSlot = this.statList.GetChild(i);
 			UISprite statIcon = statSlot.FindChild("StatIcon").GetComponent<UISprite>();
@@ -92,6 +90,7 @@ public class TournamentItemCard : MonoBehaviour
 			// atualizar
 			if (i < statCount)
 			{
+				statSlot.gameObject.SetActive(true);
                 statIcon.spriteName = IconDictionary.statName_IconsDct[buffs.buffsByLevel[i].StatName];
 
 				float buffAmount = buffs.buffsByLevel[i].Amount[!upgraded ? 0 : 1];
@@ -133,6 +132,7 @@ public class TournamentItemCard : MonoBehaviour
 
             // atualizar
             if (i < statCount) {
+                statSlot.gameObject.SetActive(true);
                 statIcon.spriteName = ItemUpgrade.statIconsDct[storeItem.statsToShow[i]];
                 string statAmount = GameObject.Find("_Main Camera").GetComponent<ItemUpgrade>().GetAmountByType(storeItem.statsToShow[i], storeItem.itemObject.GetComponent<Skill>(), !upgraded ? 1 : 2).ToString();
                 // A duration of zero is shown as instant.

@@ -398,7 +398,7 @@ public class SurvivalTests : GameTest
         Assert.Empty(errors);
     }
 
-    [Fact] // Item card job: empty it shows the slot type and "?"; filled, the item's name, sprite and stats; the upgrade button's two states
+    [Fact] // Item card job: empty it shows the slot type and "?"; filled, the item's name, sprite and stats, every stat after a redraw; the upgrade button's two states
     public void ItemCardShowsDrawAndUpgrade()
     {
         Scene(M.TOURNAMENT);
@@ -410,6 +410,12 @@ public class SurvivalTests : GameTest
         Assert.Equal(("icon_damage", "[3ce900]Max +5", false), (weapon.statList.GetChild(0).Find("StatIcon").GetComponent<UISprite>().spriteName, Stat(weapon, 0), weapon.statList.GetChild(1).gameObject.activeSelf));
         Assert.Equal(("1", IconDictionary.consumableID_IconsDct[IconDictionary.itemIDs[Drawn(2)]], "DESC_" + Drawn(2)), (cards[2].quantityLabel.text, cards[2].itemSprite.spriteName, cards[2].descriptionLabel.text));
         Assert.Equal(("SKILL_" + Drawn(3) + "_NAME", "SKILL_" + Drawn(3), "10"), (cards[3].itemNameLabel.text, cards[3].itemSprite.spriteName, Stat(cards[3], 0)));
+        foreach (ItemBuffs b in draw.weapons.Select(w => w.GetComponentInChildren<ItemBuffs>(true)))
+            b.buffsByLevel = b.buffsByLevel.Append(new StatModifierByLevel { StatName = StatType.Hp, ModifierType = StatModifierType.Delta, Amount = new float[] { 2, 3 } }).ToArray();
+        foreach (GameObject s in draw.skills) s.GetComponent<StoreItem>().statsToShow = new[] { ItemUpgrade.UpgradeType.SkillDamage, ItemUpgrade.UpgradeType.SkillDamage };
+        Profile.gems = 2;
+        Draw(); // the redraw's weapon and skill have two stats, and their cards show both
+        Assert.Equal((true, "icon_hp", "+2/sec", true, "10"), (weapon.statList.GetChild(1).gameObject.activeSelf, weapon.statList.GetChild(1).Find("StatIcon").GetComponent<UISprite>().spriteName, Stat(weapon, 1), cards[3].statList.GetChild(1).gameObject.activeSelf, Stat(cards[3], 1)));
         draw.SendMessage("UpgradeWeaponButton");
         Assert.Equal(("UPGRADED", 0f, 1f, "[3ce900]Max +8"), (weapon.upgradeButtonLabel.text, weapon.upgradeButtonCost.alpha, weapon.upgradeStar.alpha, Stat(weapon, 0)));
         Assert.Empty(errors);
