@@ -57,10 +57,10 @@ public static class Constants
     public static readonly int[] IAP_GOLD_PACK_VALUE = { 1000, 2500, 6000, 13000, 28000, 60000 };
     public static readonly int[] IAP_GEM_PACK_VALUE = { 10, 25, 60, 130, 280, 600 };
 
-    // Survival and tournament. The starting waves are indexes into the survival world's waves; wave index 1 is
+    // Survival and tournament. The starting waves are indexes into the survival world's waves; wave index 0 is
     // shown as wave 1 in survival, so RewardsScreen's "Wave 8" shows the prize of waves[7].
     public const string SURVIVAL_MODE_WORLD_INDEX = "survival";
-    public const int SURVIVAL_STARTING_WAVE = 1;
+    public const int SURVIVAL_STARTING_WAVE = 0;
     public const int TOURNAMENT_STARTING_WAVE = 0;
     public const int SURVIVAL_MAX_ENEMIES = 20;
     public const int SURVIVAL_MAX_REVIVES = 3;

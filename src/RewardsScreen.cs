@@ -50,10 +50,10 @@ public class RewardsScreen : MonoBehaviour {
                 this.survivalRewards.SetActive(true);
                 this.titleLabel.text = Localization.Get("STR_SURVIVAL_REWARDS");
                 // Labels are shifted by the starting wave so they match the wave numbers the
-                // player sees. Example: starting wave 3 turns wave 8 into 6.
-                this.wave8Label.text = Localization.Get("STR_WAVE") + " " + (8 - Constants.SURVIVAL_STARTING_WAVE + 1);
-                this.wave16Label.text = Localization.Get("STR_WAVE") + " " + (16 - Constants.SURVIVAL_STARTING_WAVE + 1);
-                this.wave24Label.text = Localization.Get("STR_WAVE") + " " + (24 - Constants.SURVIVAL_STARTING_WAVE + 1);
+                // player sees. Example: starting wave 3 turns wave 8 into 5.
+                this.wave8Label.text = Localization.Get("STR_WAVE") + " " + (8 - Constants.SURVIVAL_STARTING_WAVE);
+                this.wave16Label.text = Localization.Get("STR_WAVE") + " " + (16 - Constants.SURVIVAL_STARTING_WAVE);
+                this.wave24Label.text = Localization.Get("STR_WAVE") + " " + (24 - Constants.SURVIVAL_STARTING_WAVE);
                 
                 // Uses zero-based indexes, so waves needs at least 24 entries.
                 this.wave8Prize.text = this.survivalMgr.waves[7].gemPrize.ToString();

@@ -71,7 +71,7 @@ public class SurvivalManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Each enemy type gets a pool of 10 instances, but ActivateEnemy only searches the first 6.
+    /// Each enemy type gets a pool of 10 instances, and ActivateEnemy searches all of them.
     /// </summary>
     GameObject[] enemiesPrefabs;   // to preload up to 10 enemies of this type
     GameObject bossPool;           // 1 instance only
@@ -462,7 +462,7 @@ public class SurvivalManager : MonoBehaviour {
         for (int i=0; i<enemies.Length; i++) {
             if (enemies[i] == null || !enemies[i].activeSelf) {
                 // find next available enemy on the pool
-				for (int j=0; j<6; j++) {
+				for (int j=0; j<enemiesPool[enemyType].Length; j++) {
                     if (!enemiesPool[enemyType][j].activeSelf) {
                         enemy = enemiesPool[enemyType][j];
                         break;
@@ -582,13 +582,14 @@ public class SurvivalManager : MonoBehaviour {
 
     /// <summary>
     /// The wave record comes first: a new best wave also sets the time and lets the score be set.
-    /// Cached bests are not refreshed, so the checks compare against values loaded at start.
     /// </summary>
     void SaveHighscore (int wave, int score, float time) {
         if (currentBestWave < wave) {
             PlayerPrefs.SetInt(Constants.SURVIVAL_BESTWAVE_KEY, wave);
+            currentBestWave = wave;
             brokenRecords[0] = true;
             PlayerPrefs.SetInt(Constants.SURVIVAL_BESTTIME_KEY, (int)time);
+            currentBestTime = (int)time;
             brokenRecords[1] = true;
             brokenRecords[2] = false;
         }
@@ -596,11 +597,13 @@ public class SurvivalManager : MonoBehaviour {
         // A score only counts at or above the best wave.
         if (currentBestWave <= wave && currentHighscore < score) {
             PlayerPrefs.SetInt(Constants.SURVIVAL_HIGHSCORE_KEY, score);
+            currentHighscore = score;
             brokenRecords[2] = true;
         }
 
         if (currentBestWave == wave && currentBestTime > time) {
             PlayerPrefs.SetInt(Constants.SURVIVAL_BESTTIME_KEY, (int)time);
+            currentBestTime = (int)time;
             brokenRecords[1] = true;
         }
     }

@@ -200,7 +200,7 @@ public class SurvivalTests : GameTest
         Assert.Equal(24, sm.waves.Count);
         sm.currentWaveIndex = 7;
         sm.Init();
-        Until(() => globals.overlayLabel.text == "Wave 7");
+        Until(() => globals.overlayLabel.text == "Wave 8");
         Until(() => Active().Length == 7);
         Assert.Equal(Enumerable.Range(0, 7).Select(i => new Vector3(1 + i % 2, 0.4f, 0)), Active().Select(e => e.transform.position));
         Assert.Same(sm.enemies, pc.enemies);
@@ -228,7 +228,7 @@ public class SurvivalTests : GameTest
         PlayerPrefs.SetInt(Constants.SURVIVAL_BESTTIME_KEY, time);
         PlayerPrefs.SetInt(Constants.SURVIVAL_HIGHSCORE_KEY, score);
         Scene(M.SURVIVAL);
-        Start();
+        Start(1);
         Kill(2);
         sm.SendMessage("PlayerKilled");
         Assert.True(sm.EndSurvivalScreen.activeSelf);
@@ -236,6 +236,22 @@ public class SurvivalTests : GameTest
         Assert.Equal((scoreRec == Rec ? "[00bb00]" : "") + "2", sm.EndSurvivalScore.text);
         Assert.Equal((waveRec == Rec ? 1 : wave, scoreRec == Rec ? 2 : score), (PlayerPrefs.GetInt(Constants.SURVIVAL_BESTWAVE_KEY), PlayerPrefs.GetInt(Constants.SURVIVAL_HIGHSCORE_KEY)));
         Assert.Empty(errors);
+    }
+
+    [Fact] // SaveHighscore rule: a record wave's time stays when the player dies in the next wave, later
+    public void RecordWaveThenDeathKeepsFasterTime()
+    {
+        PlayerPrefs.SetInt(Constants.SURVIVAL_BESTWAVE_KEY, 2);
+        Scene(M.SURVIVAL);
+        Start(2);
+        Kill(3);
+        Until(() => sm.PostWaveScreen.activeSelf);
+        sm.SendMessage("PostWaveButton");
+        Until(() => sm.currentWaveIndex == 3 && sm.state == ENEMIES);
+        Frames(20, 0.1f);
+        sm.SendMessage("PlayerKilled");
+        Assert.True(sm.totalTime >= sm.lastCompletedWaveTime + 1);
+        Assert.Equal((3, sm.lastCompletedWaveTime), (PlayerPrefs.GetInt(Constants.SURVIVAL_BESTWAVE_KEY), PlayerPrefs.GetInt(Constants.SURVIVAL_BESTTIME_KEY)));
     }
 
     [Theory] // Survival job: ReviveButton with enough gold charges it and resumes; short of gold nothing changes
@@ -264,7 +280,7 @@ public class SurvivalTests : GameTest
         pc.dead = true;
         pc.transform.position = Vector3.zero;
         sm.SendMessage("RetryButton");
-        Assert.Equal((false, false, 1f, 1, 0, 3), (sm.EndSurvivalScreen.activeSelf, pc.dead, Time.timeScale, sm.currentWaveIndex, sm.totalEnemiesKilled, sm.remainingRevives));
+        Assert.Equal((false, false, 1f, 0, 0, 3), (sm.EndSurvivalScreen.activeSelf, pc.dead, Time.timeScale, sm.currentWaveIndex, sm.totalEnemiesKilled, sm.remainingRevives));
         Assert.Equal(new Vector3(0, 0, -5), pc.transform.position);
         Assert.True(store.gameObject.activeSelf && store.rewardsTab.activeSelf);
         Play();
@@ -273,7 +289,7 @@ public class SurvivalTests : GameTest
     }
 
     [Theory] // Rules: a wave without a boss goes straight to POSTWAVE; tournament kills count 10; prizes are paid outside tournaments only
-    [InlineData(M.SURVIVAL, 2, 40)]
+    [InlineData(M.SURVIVAL, 2, 30)]
     [InlineData(M.TOURNAMENT, 20, 0)]
     public void WaveWithoutBossGoesToPostWave(M mode, int score, int gold)
     {
@@ -292,6 +308,7 @@ public class SurvivalTests : GameTest
     {
         Scene(tournament ? M.TOURNAMENT : M.SURVIVAL);
         Start(23);
+        Until(() => Active().Count(e => e.name.StartsWith("Skeleton")) > 6);
         Kill(sm.waves[23].enemiesTotal);
         Until(() => pc.boss != null);
         Kill(1, true);
@@ -428,6 +445,8 @@ public class SurvivalTests : GameTest
         RewardsScreen r = store.rewardsScreen;
         Assert.Equal((true, false, "Survival rewards"), (r.survivalRewards.activeSelf, r.tournamentRewards.activeSelf, r.titleLabel.text));
         Assert.Equal(new[] { "Wave 8", "5", "Wave 16", "10", "Wave 24", "20" }, new[] { r.wave8Label, r.wave8Prize, r.wave16Label, r.wave16Prize, r.wave24Label, r.wave24Prize }.Select(l => l.text));
+        Start(7);
+        Assert.Equal(r.wave8Label.text, globals.overlayLabel.text);
         Assert.Empty(errors);
     }
 
