@@ -301,7 +301,7 @@ public class SurvivalTests : GameTest
         Assert.Null(pc.boss);
     }
 
-    [Theory] // Rule: the last wave ends survival with the end screen, or the tournament with TournamentEnd
+    [Theory] // Rules: a wave brings out more than 6 of one type at once; the last wave ends survival with the end screen, or the tournament with TournamentEnd
     [InlineData(false)]
     [InlineData(true)]
     public void LastWaveEndsTheRun(bool tournament)
