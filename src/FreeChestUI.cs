@@ -235,9 +235,9 @@ public class FreeChestUI : Singleton<FreeChestUI>
             // through them, because m_opened stays true until the next showing.
             if (m_opened == false && m_timer.value >= 1)
             {
-                m_rewardInTween = true;
-                // One charge is spent before the roll, so a second tap during the open animation
-                // cannot pay out again.
+                // The chest counts as opened from this tap, so a second tap during the open
+                // animation neither spends another charge nor pays out again.
+                m_opened = m_rewardInTween = true;
                 m_timer.Add(-1);
 
                 var m_database = GameDataManager.GetDataBase<FreeChestDropData>();

@@ -97,8 +97,12 @@ public class InitPlugins : MonoBehaviour {
             {
                 var m_options = new HZShowOptions();
                 m_options.Tag = tag;
-                // A failed interstitial is shown again right after the refetch for the same tag.
-                HZInterstitialAd.ShowWithOptions(m_options);
+                // A failed interstitial is shown again only when the refetch for the same tag has an
+                // ad ready, so a failure does not show, fail and refetch without end.
+                if (HZInterstitialAd.IsAvailable(tag))
+                {
+                    HZInterstitialAd.ShowWithOptions(m_options);
+                }
             }
             if (state == "audio_starting")
             {

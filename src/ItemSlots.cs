@@ -151,6 +151,12 @@ public class ItemSlots : MonoBehaviour {
       return;
     }
 
+    // An item that is active in its slot stays there.
+    int currentSlot = System.Array.IndexOf(equippedItems, item);
+    if(currentSlot >= 0 && itemInUse[currentSlot]){
+      return;
+    }
+
     if(equippedItems[slot] != null){
       if(itemInUse[slot]){
         return;

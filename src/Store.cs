@@ -498,7 +498,7 @@ public class Store : MonoBehaviour
         currentState = shopState.ItemShop;
         itemStore.SetActive(true);
         skillStore.SetActive(false);
-        SetButtonActive(ButtonShop);
+        SetButtonActive(ButtonCurrency);
         GameObject.Find("01PanelItems").GetComponent<StoreScroll>().SnapToGold();
 
         if (PlayerPrefs.GetInt("paused") == 1)

@@ -967,9 +967,9 @@ public class StoreItem : MonoBehaviour
 		case StatModifierType.Additive:
 			if (amount > 0f)
 			{
-				// NGUI colour tags mark gains green and losses red. The digits also appear inside
-				// the format string, so the tag is written as literal text around the number.
-				label.text = "[3ce900]+" + amount.ToString("[3ce900]00");
+				// NGUI colour tags mark gains green and losses red. The tag inside the format string
+				// is quoted, so its zeros are literal text and not digit placeholders.
+				label.text = "[3ce900]+" + amount.ToString("'[3ce900]'00");
 				// Each call moves the label left by the offset relative to where it already is.
 				// Labels are placed at labelPositions before every call, which keeps the shift
 				// from adding up.
@@ -977,7 +977,7 @@ public class StoreItem : MonoBehaviour
 			}
 			else
 			{
-				label.text = "[e90000]" + amount.ToString("[e90000]00");
+				label.text = "[e90000]" + amount.ToString("'[e90000]'00");
 				label.transform.localPosition = new Vector3(label.transform.localPosition.x - (float)OFFSET_LABEL_ADDITIVE, label.transform.localPosition.y, label.transform.localPosition.z);
 			}
 			break;

@@ -301,8 +301,9 @@ public class SurvivalManager : MonoBehaviour {
             break;
         case SURVIVAL_STATE.DIED:
             if (!isTournament) {
-                // Dying counts only the waves before the current one as reached.
-                SaveHighscore(currentWave.waveNumber - 1, totalEnemiesKilled, totalTime);
+                // Dying counts only the waves before the current one as reached, at the time the
+                // last of them was completed.
+                SaveHighscore(currentWave.waveNumber - 1, totalEnemiesKilled, lastCompletedWaveTime);
                 EasyAnalytics.Instance.sendEventWith(Constants.ANALYTICS_CAT_SURVIVAL, Constants.ANALYTICS_ACT_SURVIVAL_COMPLETED, null, currentWave.waveNumber-1, true);
                 ShowEndSurvivalScreen(false);
             } else {

@@ -98,8 +98,9 @@ public class TournamentItemCard : MonoBehaviour
 				{
 				case StatModifierType.Bonus:
 					// NGUI colour codes: red for values of zero or less, green with a plus sign
-					// otherwise. The format string repeats the colour tag inside the digits.
-					statLabel.text = buffAmount <= 0 ? "[e90000]" + buffAmount.ToString("[e90000]00") : "[3ce900]+" + buffAmount.ToString("[3ce900]00");
+					// otherwise. The format string repeats the colour tag, quoted so its zeros are no
+					// digit placeholders.
+					statLabel.text = buffAmount <= 0 ? "[e90000]" + buffAmount.ToString("'[e90000]'00") : "[3ce900]+" + buffAmount.ToString("'[3ce900]'00");
 					break;
 				case StatModifierType.Value:
 					statLabel.text = buffAmount <= 0 ? "[e90000]" + Localization.Get("STR_MAX_LEVEL") + buffAmount.ToString() : "[3ce900]" + Localization.Get("STR_MAX_LEVEL") + " +" + buffAmount.ToString();
@@ -158,6 +159,7 @@ public class TournamentItemCard : MonoBehaviour
             this.upgradeButtonCost.alpha = 1;
             this.upgradeButtonCurrency.spriteName = Constants.TOURNAMENT_UPGRADE_COST.currency != ItemCost.CURRENCY_TYPE.COIN ? "icon_gem" : "icon_coin";
             this.upgradeButtonCurrency.alpha = 1;
+            this.upgradeStar.alpha = 0;
         }
         else
         {

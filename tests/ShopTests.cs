@@ -209,7 +209,7 @@ public class ShopTests : ShopScene
         Assert.Empty(errors);
     }
 
-    // Job 4: equip, auto-equip to the lowest free slot, unequip; in play a use takes a saved charge and counts, a timed one blocks its slot.
+    // Job 4: equip, auto-equip to the lowest free slot, unequip; in play a use takes a saved charge and counts, a timed one blocks its slot and stays in it.
     [Fact]
     public void SlotsEquipAndUseInPlay()
     {
@@ -232,6 +232,12 @@ public class ShopTests : ShopScene
         slots.SendMessage("Slot1Button");
         slots.SendMessage("Slot3Button");
         slots.SendMessage("Slot3Button");
+        Time.timeScale = 0f;
+        Frames(1);
+        slots.SelectConsumable(r);
+        slots.SendMessage("Slot2Button");
+        Assert.Equal(new[] { p, null, r }, slots.equippedItems);
+        Time.timeScale = 1f;
         Assert.Equal(1, PlayerPrefs.GetInt("POTION_HP_QT"));
         Assert.Equal(1, PlayerPrefs.GetInt("RUNE_ARMOR_QT"));
         Assert.Equal("1", slots.equippedItemsQtLabel[2].text);
@@ -310,17 +316,19 @@ public class ShopTests : ShopScene
         Assert.Empty(errors);
     }
 
-    // Rule: the same store item drawn twice pays the sum under one reward.
+    // Rule: the same store item drawn twice pays the sum under one reward; a tap during the open animation spends no other charge.
     [Fact]
     public void DuplicateStoreDropAddsUp()
     {
         Random.InitState(1);
         Slots();
         Consumable("POTION_HP");
-        FreeChestUI chest = Chest(1);
+        FreeChestUI chest = Chest(2);
         Frames(1);
         chest.Display(true);
+        chest.SendMessage("OpenChest");
         List<string> shown = Taps(chest, new List<string>());
+        Assert.Equal(1, GameTimerManager.instance.GetTimer("freeChest").value);
         Assert.Equal(0, Profile.gems);
         Assert.Equal(2, shown.Count);
         Assert.InRange(PlayerPrefs.GetInt("POTION_HP_QT"), 2, 6);

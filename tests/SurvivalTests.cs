@@ -229,9 +229,11 @@ public class SurvivalTests : GameTest
         PlayerPrefs.SetInt(Constants.SURVIVAL_HIGHSCORE_KEY, score);
         Scene(M.SURVIVAL);
         Start(1);
+        Frames(20, 0.1f);
         Kill(2);
         sm.SendMessage("PlayerKilled");
         Assert.True(sm.EndSurvivalScreen.activeSelf);
+        Assert.Equal(timeRec == Rec ? 0 : time, PlayerPrefs.GetInt(Constants.SURVIVAL_BESTTIME_KEY));
         Assert.Equal(("You reached wave 1", waveRec, timeRec, scoreRec), (sm.EndSurvivalTitle.text, sm.EndSurvivalWaveRec.text, sm.EndSurvivalTimeRec.text, sm.EndSurvivalScoreRec.text));
         Assert.Equal((scoreRec == Rec ? "[00bb00]" : "") + "2", sm.EndSurvivalScore.text);
         Assert.Equal((waveRec == Rec ? 1 : wave, scoreRec == Rec ? 2 : score), (PlayerPrefs.GetInt(Constants.SURVIVAL_BESTWAVE_KEY), PlayerPrefs.GetInt(Constants.SURVIVAL_HIGHSCORE_KEY)));
