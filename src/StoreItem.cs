@@ -319,7 +319,7 @@ public class StoreItem : MonoBehaviour
 			useForgeUpgrade = false;
 			if (itemObject == null)
 			{
-				Debug.LogError("(StoreItem:Start:ifSkill) A Skill GameObject is needed in 'Item Object'", base.transform);
+				Debug.LogError("(StoreItem:Start:ifSkill) A Skill GameObject is needed in 'Item Object'", transform);
 			}
 			else
 			{
@@ -449,10 +449,10 @@ public class StoreItem : MonoBehaviour
 			{
 				// -1 is the sentinel for "no slot saved". An Equipped consumable or accessory
 				// without a slot is logged and left unslotted, but it keeps its Equipped state.
-				int @int = PlayerPrefs.GetInt(itemSlotKey, -1);
-				if (@int == -1)
+				int slot = PlayerPrefs.GetInt(itemSlotKey, -1);
+				if (slot == -1)
 				{
-					Debug.LogError("(StoreItem) Error: Slot not found for a consumable item(" + @int + ")", this);
+					Debug.LogError("(StoreItem) Error: Slot not found for a consumable item(" + slot + ")", this);
 				}
 				else
 				{
@@ -462,7 +462,7 @@ public class StoreItem : MonoBehaviour
 						// shows the saved count.
 						consumableCurrentQt = PlayerPrefs.GetInt(itemQtKey, 0);
 					}
-					itemSlots.EquipConsumable(this, @int);
+					itemSlots.EquipConsumable(this, slot);
 				}
 			}
 			else
@@ -493,13 +493,13 @@ public class StoreItem : MonoBehaviour
 	public void CheckSkillScale()
 	{
 		float aspect = globalsTarget.transform.GetComponent<Camera>().aspect;
-		float num = 2.5f;
+		float gridOffsetX = 2.5f;
 		if (aspect <= Constants.ASPECT_RATIO_3_4)
 		{
-			base.transform.localScale = new Vector3(0.55f, 0.55f, 1f);
-			base.transform.parent.GetComponent<UIGrid>().cellWidth = 120f;
-			base.transform.parent.GetComponent<UIGrid>().repositionNow = true;
-			base.transform.parent.parent.localPosition = new Vector3(base.transform.parent.parent.localPosition.x + num, base.transform.parent.parent.localPosition.y, base.transform.parent.parent.localPosition.z);
+			transform.localScale = new Vector3(0.55f, 0.55f, 1f);
+			transform.parent.GetComponent<UIGrid>().cellWidth = 120f;
+			transform.parent.GetComponent<UIGrid>().repositionNow = true;
+			transform.parent.parent.localPosition = new Vector3(transform.parent.parent.localPosition.x + gridOffsetX, transform.parent.parent.localPosition.y, transform.parent.parent.localPosition.z);
 		}
 	}
 
@@ -531,9 +531,9 @@ public class StoreItem : MonoBehaviour
 				UpdateBuyButton();
 				PlayerPrefs.SetString(itemID, State.Equipped.ToString());
 				currentWeaponEquipped = this;
-				ItemInfo value = new ItemInfo();
-				value.itemIndex = itemIndex;
-				playerTarget.SendMessage("ChangeWeapon", value);
+				ItemInfo weaponInfo = new ItemInfo();
+				weaponInfo.itemIndex = itemIndex;
+				playerTarget.SendMessage("ChangeWeapon", weaponInfo);
 			}
 			else if (type == ItemType.Armor)
 			{
@@ -557,7 +557,7 @@ public class StoreItem : MonoBehaviour
 			{
 				SetItemLevel(1);
 				UpdateLockedOverlay();
-				storeSkill.AutoEquipSkill(base.gameObject);
+				storeSkill.AutoEquipSkill(gameObject);
 			}
 			else
 			{
@@ -670,7 +670,7 @@ public class StoreItem : MonoBehaviour
 				{
 					if (useForgeUpgrade)
 					{
-						globalsTarget.SendMessage("ShowForge", base.gameObject);
+						globalsTarget.SendMessage("ShowForge", gameObject);
 					}
 					else
 					{
@@ -691,7 +691,7 @@ public class StoreItem : MonoBehaviour
 				BuyButtonUnlocked(Constants.STORE_STATE_EQUIPPED);
 				if (useForgeUpgrade)
 				{
-					globalsTarget.SendMessage("ShowForge", base.gameObject);
+					globalsTarget.SendMessage("ShowForge", gameObject);
 				}
 				else
 				{
@@ -750,7 +750,7 @@ public class StoreItem : MonoBehaviour
 				{
 					SetItemLevel(1);
 					UpdateLockedOverlay();
-					storeSkill.AutoEquipSkill(base.gameObject);
+					storeSkill.AutoEquipSkill(gameObject);
 					AchievementsManager.instance.AddToKey("UpgradeSkillCount", 1, true, true);
 				}
 				else if (type == ItemType.Accessory)
@@ -763,7 +763,7 @@ public class StoreItem : MonoBehaviour
 			globalsTarget.SendMessage("UpdateGoldUI");
 			UpdateBuyButton();
 		}
-		else if (type == ItemType.Accessory || type == ItemType.Weapon || type == ItemType.Armor || type == ItemType.Accessory || type == ItemType.Skill || type == ItemType.Consumable)
+		else if (type == ItemType.Accessory || type == ItemType.Weapon || type == ItemType.Armor || type == ItemType.Skill || type == ItemType.Consumable)
 		{
 			PlayEvents.IncrementItemEvent((int)type, GetItemIndex(itemID), 2, 1);
 		}
@@ -790,8 +790,8 @@ public class StoreItem : MonoBehaviour
 			globalsTarget.SendMessage("UpdateGoldUI");
 			// Without a forge, success is certain. For example, a successChance of 35 succeeds
 			// when Random.Range(0,100) is 35 or less, which is about 35% of the time.
-			float num = ((!useForgeUpgrade) ? 100f : itemForgeCost.successChance);
-			if (num >= Random.Range(0f, 100f))
+			float successChance = !useForgeUpgrade ? 100f : itemForgeCost.successChance;
+			if (successChance >= Random.Range(0f, 100f))
 			{
 				SetItemLevel(GetItemLevel() + 1);
 				if (type == ItemType.Weapon || type == ItemType.Armor)
@@ -803,13 +803,13 @@ public class StoreItem : MonoBehaviour
 				}
 				else if (type == ItemType.Accessory)
 				{
-					int num2 = itemSlots.FindEquippedSlot(this);
+					int slot = itemSlots.FindEquippedSlot(this);
 					// The accessory modifier is refreshed only when the accessory sits in a slot
 					// (index 0 or higher).
-					if (num2 >= 0)
+					if (slot >= 0)
 					{
-						itemSlots.RemoveModifier(num2);
-						itemSlots.ActivateModifier(num2);
+						itemSlots.RemoveModifier(slot);
+						itemSlots.ActivateModifier(slot);
 					}
 				}
 				else if (type == ItemType.Skill)
@@ -861,7 +861,7 @@ public class StoreItem : MonoBehaviour
 			buffs = itemObject.GetComponent<ItemBuffs>().buffsByLevel;
 			for (int i = 0; i < buffs.Length; i++)
 			{
-				string text = string.Empty + buffs[i].StatName;
+				string statName = buffs[i].StatName.ToString();
 				float amount = 0f;
 				// Amount is indexed by itemLevel directly, so each buff's Amount array needs at
 				// least itemLevel+1 entries. The else branch returns the same value as the if
@@ -877,45 +877,45 @@ public class StoreItem : MonoBehaviour
 				StatModifierType modifierType = buffs[i].ModifierType;
 				// Only four label and icon positions exist, so more than four buffs would index
 				// past the end of labels.
-				UILabel component = labels[i].GetComponent<UILabel>();
-				if (text == StatType.Armor.ToString())
+				UILabel label = labels[i].GetComponent<UILabel>();
+				if (statName == StatType.Armor.ToString())
 				{
 					iconArmor.transform.localPosition = iconPositions[i];
 					labels[i].transform.localPosition = labelPositions[i];
 					iconArmor.GetComponent<UISprite>().depth = 2;
-					SetLabelText(component, amount, modifierType);
+					SetLabelText(label, amount, modifierType);
 					continue;
 				}
-				if (text == StatType.Hp.ToString())
+				if (statName == StatType.Hp.ToString())
 				{
 					iconHp.transform.localPosition = iconPositions[i];
 					labels[i].transform.localPosition = labelPositions[i];
 					iconHp.GetComponent<UISprite>().depth = 2;
-					SetLabelText(component, amount, modifierType);
+					SetLabelText(label, amount, modifierType);
 					continue;
 				}
-				if (text == StatType.Mana.ToString())
+				if (statName == StatType.Mana.ToString())
 				{
 					iconMana.transform.localPosition = iconPositions[i];
 					labels[i].transform.localPosition = labelPositions[i];
 					iconMana.GetComponent<UISprite>().depth = 2;
-					SetLabelText(component, amount, modifierType);
+					SetLabelText(label, amount, modifierType);
 					continue;
 				}
-				if (text == StatType.Damage.ToString())
+				if (statName == StatType.Damage.ToString())
 				{
 					iconDamage.transform.localPosition = iconPositions[i];
 					labels[i].transform.localPosition = labelPositions[i];
 					iconDamage.GetComponent<UISprite>().depth = 2;
-					SetLabelText(component, amount, modifierType);
+					SetLabelText(label, amount, modifierType);
 					continue;
 				}
-				if (text == StatType.SkillPower.ToString())
+				if (statName == StatType.SkillPower.ToString())
 				{
 					iconSkills.transform.localPosition = iconPositions[i];
 					labels[i].transform.localPosition = labelPositions[i];
 					iconSkills.GetComponent<UISprite>().depth = 2;
-					SetLabelText(component, amount, modifierType);
+					SetLabelText(label, amount, modifierType);
 				}
 			}
 			// Icons that were never placed still have a negative depth. They get shrunk to zero
@@ -973,23 +973,23 @@ public class StoreItem : MonoBehaviour
 				// Each call moves the label left by the offset relative to where it already is.
 				// Labels are placed at labelPositions before every call, which keeps the shift
 				// from adding up.
-				label.transform.localPosition = new Vector3(label.transform.localPosition.x - (float)OFFSET_LABEL_ADDITIVE, label.transform.localPosition.y, label.transform.localPosition.z);
+				label.transform.localPosition = new Vector3(label.transform.localPosition.x - OFFSET_LABEL_ADDITIVE, label.transform.localPosition.y, label.transform.localPosition.z);
 			}
 			else
 			{
 				label.text = "[e90000]" + amount.ToString("'[e90000]'00");
-				label.transform.localPosition = new Vector3(label.transform.localPosition.x - (float)OFFSET_LABEL_ADDITIVE, label.transform.localPosition.y, label.transform.localPosition.z);
+				label.transform.localPosition = new Vector3(label.transform.localPosition.x - OFFSET_LABEL_ADDITIVE, label.transform.localPosition.y, label.transform.localPosition.z);
 			}
 			break;
 		case StatModifierType.Max:
 			if (amount > 0f)
 			{
 				label.text = "[3ce900]MAX +" + amount;
-				label.transform.localPosition = new Vector3(label.transform.localPosition.x - (float)OFFSET_LABEL_MAX, label.transform.localPosition.y, label.transform.localPosition.z);
+				label.transform.localPosition = new Vector3(label.transform.localPosition.x - OFFSET_LABEL_MAX, label.transform.localPosition.y, label.transform.localPosition.z);
 			}
 			else
 			{
-				label.transform.localPosition = new Vector3(label.transform.localPosition.x - (float)OFFSET_LABEL_MAX, label.transform.localPosition.y, label.transform.localPosition.z);
+				label.transform.localPosition = new Vector3(label.transform.localPosition.x - OFFSET_LABEL_MAX, label.transform.localPosition.y, label.transform.localPosition.z);
 				label.text = "[e90000]MAX" + amount;
 			}
 			break;
@@ -997,12 +997,12 @@ public class StoreItem : MonoBehaviour
 			if (amount > 0f)
 			{
 				label.text = "+" + amount + "/sec";
-				label.transform.localPosition = new Vector3(label.transform.localPosition.x - (float)OFFSET_LABEL_PERSECOND, label.transform.localPosition.y, label.transform.localPosition.z);
+				label.transform.localPosition = new Vector3(label.transform.localPosition.x - OFFSET_LABEL_PERSECOND, label.transform.localPosition.y, label.transform.localPosition.z);
 			}
 			else
 			{
 				label.text = string.Empty + amount + "/sec";
-				label.transform.localPosition = new Vector3(label.transform.localPosition.x - (float)OFFSET_LABEL_PERSECOND, label.transform.localPosition.y, label.transform.localPosition.z);
+				label.transform.localPosition = new Vector3(label.transform.localPosition.x - OFFSET_LABEL_PERSECOND, label.transform.localPosition.y, label.transform.localPosition.z);
 			}
 			break;
 		}
@@ -1022,32 +1022,28 @@ public class StoreItem : MonoBehaviour
 		{
 			statsToUpgrade.Add(ItemUpgrade.UpgradeType.SkillDuration);
 		}
-		StatModifierByLevel[] casterBuffs = skill.casterBuffs;
-		foreach (StatModifierByLevel statModifierByLevel in casterBuffs)
+		foreach (StatModifierByLevel buff in skill.casterBuffs)
 		{
-			if (skill.skillID == "SKILL_VAMPIRISM" && statModifierByLevel.ModifierType == StatModifierType.Percent && statModifierByLevel.StatName == StatType.Hp)
+			if (skill.skillID == "SKILL_VAMPIRISM" && buff.ModifierType == StatModifierType.Percent && buff.StatName == StatType.Hp)
 			{
 				statsToUpgrade.Add(ItemUpgrade.UpgradeType.VampirismHP);
 			}
 			else
 			{
-				statsToUpgrade.Add(ItemUpgrade.casterBuffsDct[statModifierByLevel.StatName]);
+				statsToUpgrade.Add(ItemUpgrade.casterBuffsDct[buff.StatName]);
 			}
 		}
-		StatModifierByLevel[] enemyBuffs = skill.enemyBuffs;
-		foreach (StatModifierByLevel statModifierByLevel2 in enemyBuffs)
+		foreach (StatModifierByLevel buff in skill.enemyBuffs)
 		{
-			statsToUpgrade.Add(ItemUpgrade.enemyBuffsDct[statModifierByLevel2.StatName]);
+			statsToUpgrade.Add(ItemUpgrade.enemyBuffsDct[buff.StatName]);
 		}
 	}
 
 	private void FindUpgradableStats(ItemBuffs itemBuffs)
 	{
-		StatModifierByLevel[] array = itemBuffs.buffsByLevel;
-		for (int i = 0; i < array.Length; i++)
+		foreach (StatModifierByLevel buff in itemBuffs.buffsByLevel)
 		{
-			StatModifierByLevel statModifierByLevel = array[i];
-			statsToUpgrade.Add(ItemUpgrade.statBuffsDct[statModifierByLevel.StatName]);
+			statsToUpgrade.Add(ItemUpgrade.statBuffsDct[buff.StatName]);
 		}
 	}
 
@@ -1065,7 +1061,7 @@ public class StoreItem : MonoBehaviour
 			return;
 		}
 		string text = string.Empty;
-		bool flag = false;
+		bool labelCentred = false;
 		if (itemLevel <= 0)
 		{
 			if (itemCost.currency == ItemCost.CURRENCY_TYPE.BASIC)
@@ -1096,7 +1092,7 @@ public class StoreItem : MonoBehaviour
 		case State.Available:
 			BuyButtonUnlocked(Constants.STORE_STATE_AVAILABLE);
 			text = string.Empty + itemCost.cost;
-			flag = false;
+			labelCentred = false;
 			if (coinSprite != null)
 			{
 				coinSprite.SetActive(true);
@@ -1105,7 +1101,7 @@ public class StoreItem : MonoBehaviour
 		case State.Equipped:
 			BuyButtonUnlocked(Constants.STORE_STATE_EQUIPPED);
 			text = Localization.Get("STR_EQUIPPED");
-			flag = true;
+			labelCentred = true;
 			if (coinSprite != null)
 			{
 				coinSprite.SetActive(false);
@@ -1113,7 +1109,7 @@ public class StoreItem : MonoBehaviour
 			if (type == ItemType.Consumable)
 			{
 				text = string.Empty + itemCost.cost;
-				flag = false;
+				labelCentred = false;
 				if (coinSprite != null)
 				{
 					coinSprite.SetActive(true);
@@ -1137,7 +1133,7 @@ public class StoreItem : MonoBehaviour
 		case State.Owned:
 			BuyButtonUnlocked(Constants.STORE_STATE_OWNED);
 			text = Localization.Get("STR_EQUIP");
-			flag = true;
+			labelCentred = true;
 			if (coinSprite != null)
 			{
 				coinSprite.SetActive(false);
@@ -1150,7 +1146,7 @@ public class StoreItem : MonoBehaviour
 		case State.Locked:
 			BuyButtonUnlocked(Constants.STORE_STATE_LOCKED);
 			text = string.Empty;
-			flag = false;
+			labelCentred = false;
 			if (coinSprite != null)
 			{
 				coinSprite.SetActive(true);
@@ -1160,7 +1156,7 @@ public class StoreItem : MonoBehaviour
 		buttonLabel.text = text;
 		// Text with a currency icon is moved 12 units right to make room for the coin; plain text
 		// is centred.
-		buttonLabel.transform.localPosition = new Vector3(flag ? 0 : 12, buttonLabel.transform.localPosition.y, buttonLabel.transform.localPosition.z);
+		buttonLabel.transform.localPosition = new Vector3(labelCentred ? 0 : 12, buttonLabel.transform.localPosition.y, buttonLabel.transform.localPosition.z);
 	}
 
 	private void SetButtonActive(GameObject button, bool active)
@@ -1171,27 +1167,27 @@ public class StoreItem : MonoBehaviour
 	{
 		if (type == ItemType.Accessory || type == ItemType.Weapon || type == ItemType.Armor || type == ItemType.Consumable)
 		{
-			UIButton component = GetComponent<UIButton>();
-			component.enabled = true;
-			component.tweenTarget = buttonLocked;
-			component.defaultColor = Color.white;
+			UIButton button = GetComponent<UIButton>();
+			button.enabled = true;
+			button.tweenTarget = buttonLocked;
+			button.defaultColor = Color.white;
 			// Pressed and disabled use the same grey, half of full brightness.
-			component.pressed = (component.disabledColor = new Color(0.5f, 0.5f, 0.5f));
-			component.duration = 0.16f;
+			button.pressed = (button.disabledColor = new Color(0.5f, 0.5f, 0.5f));
+			button.duration = 0.16f;
 			buttonUnlocked.SetActive(false);
 			buttonOwned.SetActive(false);
 			buttonEquipped.SetActive(false);
 		}
 		else if (type == ItemType.ForgeStone || type == ItemType.Gem || type == ItemType.Gold)
 		{
-			UIButton component2 = GetComponent<UIButton>();
-			if (component2 != null)
+			UIButton button = GetComponent<UIButton>();
+			if (button != null)
 			{
-				component2.enabled = true;
-				component2.tweenTarget = buttonUnlocked;
-				component2.defaultColor = Color.white;
-				component2.pressed = (component2.disabledColor = new Color(0.5f, 0.5f, 0.5f));
-				component2.duration = 0.16f;
+				button.enabled = true;
+				button.tweenTarget = buttonUnlocked;
+				button.defaultColor = Color.white;
+				button.pressed = (button.disabledColor = new Color(0.5f, 0.5f, 0.5f));
+				button.duration = 0.16f;
 			}
 		}
 	}
@@ -1289,15 +1285,15 @@ public class StoreItem : MonoBehaviour
 		{
 			// Every call creates a new copy of the panelLocked prefab under the grandparent and
 			// points panelLocked at that copy.
-			panelLocked = NGUITools.AddChild(base.transform.parent.parent.gameObject, panelLocked);
+			panelLocked = NGUITools.AddChild(transform.parent.parent.gameObject, panelLocked);
 			panelLocked.transform.localPosition = new Vector3(panelLocked.transform.localPosition.x, -151f, -20f);
-			if (base.transform.parent.FindChild("grid_star_slots") != null)
+			if (transform.parent.FindChild("grid_star_slots") != null)
 			{
-				starsGrid = base.transform.parent.FindChild("grid_star_slots").gameObject;
+				starsGrid = transform.parent.FindChild("grid_star_slots").gameObject;
 				starsGrid.transform.localScale = new Vector3(0f, 0f, 0f);
 			}
 			// The singular string key is used only when exactly one star is missing.
-			value = string.Format(Localization.Get((!(value == "1")) ? "STR_LOCKED_STARS" : "STR_LOCKED_STAR"), value);
+			value = string.Format(Localization.Get(value != "1" ? "STR_LOCKED_STARS" : "STR_LOCKED_STAR"), value);
 			lockedOverlayLabel = panelLocked.transform.FindChild("label_level_required").GetComponent<UILabel>();
 		}
 		lockedOverlayLabel.text = value;
@@ -1416,13 +1412,13 @@ public class StoreItem : MonoBehaviour
 		}
 		else if (type == ItemType.ForgeStone)
 		{
-			int num = Profile.material[(int)forgeStoneType];
+			int materialAmount = Profile.material[(int)forgeStoneType];
 			// The display is capped at 99. The stored material amount is not changed.
-			if (num >= 99)
+			if (materialAmount >= 99)
 			{
-				num = 99;
+				materialAmount = 99;
 			}
-			consumableQtLabel.text = num.ToString();
+			consumableQtLabel.text = materialAmount.ToString();
 		}
 	}
 
