@@ -226,12 +226,12 @@ public class EquipDraw : MonoBehaviour {
             }
         }
 
-        // The upper bound is one below Length*1000 because the float Range is inclusive. This
-        // keeps the index under Length, and an empty array gives a negative bound.
-        int weaponIndex = (int)(UnityEngine.Random.Range(0, (weapons.Length * randomMultiplier) - 1) / randomMultiplier);
-        int armorIndex = (int)(UnityEngine.Random.Range(0, (armors.Length * randomMultiplier) - 1) / randomMultiplier);
-		int skillIndex = (int)(UnityEngine.Random.Range(0, (skills.Length * randomMultiplier) - 1) / randomMultiplier);
-		int consumableIndex = (int)(UnityEngine.Random.Range(0, (consumables.Length * randomMultiplier) - 1) / randomMultiplier);
+        // Range with ints excludes its upper bound, so the index stays under Length; an empty
+        // array gives a negative bound.
+        int weaponIndex = UnityEngine.Random.Range(0, (weapons.Length * randomMultiplier) - 1) / randomMultiplier;
+        int armorIndex = UnityEngine.Random.Range(0, (armors.Length * randomMultiplier) - 1) / randomMultiplier;
+		int skillIndex = UnityEngine.Random.Range(0, (skills.Length * randomMultiplier) - 1) / randomMultiplier;
+		int consumableIndex = UnityEngine.Random.Range(0, (consumables.Length * randomMultiplier) - 1) / randomMultiplier;
 
 		// Returned in slot order, which is not the order computed above.
 		return new int[4] {weaponIndex, armorIndex, consumableIndex, skillIndex};

@@ -165,7 +165,6 @@ public class FreeChestUI : Singleton<FreeChestUI>
         // animName before reading normalizedTime.
         anim.Play(animName);
         yield return null;
-        var info = anim.GetCurrentAnimatorStateInfo(0);
 
         while (!anim.GetCurrentAnimatorStateInfo(0).IsName(animName))
         {

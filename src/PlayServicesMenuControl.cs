@@ -165,7 +165,7 @@ public class PlayServicesMenuControl : MonoBehaviour {
         if (kills > AchievementsManager.instance.GetKeySubimited("MonsterKillCount")) {
 
             AchievementsManager.total_GPS_Calls++;
-			Prime31.PlayGameServices.submitScore(Constants.LEADERBOARD_MONSTERKILL_ID, (long) kills, string.Empty);
+			Prime31.PlayGameServices.submitScore(Constants.LEADERBOARD_MONSTERKILL_ID, kills, string.Empty);
             AchievementsManager.instance.SetSubimitedKey("MonsterKillCount", kills);
             submitLock = true;
             if (service_debug)
@@ -176,7 +176,7 @@ public class PlayServicesMenuControl : MonoBehaviour {
         if (gold > AchievementsManager.instance.GetKeySubimited("GoldColectCount")) {
 
             AchievementsManager.total_GPS_Calls++;          
-            Prime31.PlayGameServices.submitScore(Constants.LEADERBOARD_GOLDCOLECTED_ID, (long)gold, string.Empty);
+            Prime31.PlayGameServices.submitScore(Constants.LEADERBOARD_GOLDCOLECTED_ID, gold, string.Empty);
             AchievementsManager.instance.SetSubimitedKey("GoldColectCount", gold);
             submitLock = true;
             if (service_debug)

@@ -5,25 +5,25 @@ using UnityEngine;
 /// instance.
 /// </summary>
 public class StairsExit2 : MonoBehaviour {
-  bool m_sendEventA = true;
-  bool m_sendEventB = true;
+  bool m_sendDiscoveredEvent = true;
+  bool m_sendClosedEvent = true;
 
   void SendEventStairs(bool opened){
     if( !TutorialController.tutorialOn ) return;
     if( opened )
     {
-      if( m_sendEventA )
+      if( m_sendDiscoveredEvent )
       {
         PlayEvents.IncrementEvent("YOUR_PLAY_EVENT_ID_STAIRS_DISCOVERED");
-        m_sendEventA = false;
+        m_sendDiscoveredEvent = false;
       }
     }
     else
     {
-      if( m_sendEventB )
+      if( m_sendClosedEvent )
       {
         PlayEvents.IncrementEvent("YOUR_PLAY_EVENT_ID_STAIRS_CLOSED");
-        m_sendEventB = false;
+        m_sendClosedEvent = false;
       }
     }
   }

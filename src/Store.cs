@@ -284,9 +284,9 @@ public class Store : MonoBehaviour
         tempVector = GameObject.Find("01PanelItems").GetComponent<UIPanel>().finalClipRegion;
         clipVector.Set(tempVector.x, 0, GameObject.Find("01PanelItems").GetComponent<UIPanel>().finalClipRegion.z, GameObject.Find("01PanelItems").GetComponent<UIPanel>().finalClipRegion.w);
 
-        float cameraSize = GameObject.Find("_Main Camera").GetComponent<Camera>().aspect;
+        float cameraAspect = GameObject.Find("_Main Camera").GetComponent<Camera>().aspect;
         float buttonScale = .6f;
-        if (cameraSize <= Constants.ASPECT_RATIO_3_4)
+        if (cameraAspect <= Constants.ASPECT_RATIO_3_4)
         {
                 buttonsGrid.GetComponent<UIGrid>().cellWidth = 61;
                 buttonsGrid.GetComponent<UIGrid>().Reposition();
