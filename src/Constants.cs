@@ -11,10 +11,7 @@ public static class Constants
         OFFICIAL_INDIE,
         SURVIVAL,
         TOURNAMENT,
-        TOURNAMENT_FREEPLAY,
-        Survival = SURVIVAL,
-        Tournament = TOURNAMENT,
-        TutorialTournament = TOURNAMENT_FREEPLAY
+        TOURNAMENT_FREEPLAY
     }
 
     public enum IAP_VERSIONS

@@ -214,8 +214,8 @@ public class EquipDraw : MonoBehaviour {
 
     private int[] RandomizeDrawNumbers()
     {
-        if ((Constants.gameMode == Constants.GAME_MODE.Tournament)
-            || (Constants.gameMode == Constants.GAME_MODE.TutorialTournament))
+        if ((Constants.gameMode == Constants.GAME_MODE.TOURNAMENT)
+            || (Constants.gameMode == Constants.GAME_MODE.TOURNAMENT_FREEPLAY))
         {
             // The daily seed is applied only on the first draw of a round. Redraws continue the
             // same random sequence, so they still differ. Example: day 14 at 09 UTC gives seed 23.

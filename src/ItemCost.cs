@@ -7,10 +7,7 @@ public struct ItemCost
     public enum CURRENCY_TYPE
     {
         GOLD,
-        GEM,
-        COIN = GOLD,
-        BASIC = GOLD,
-        PREMIUM = GEM
+        GEM
     }
 
     public int cost;

@@ -46,7 +46,7 @@ public class RewardsScreen : MonoBehaviour {
 
         switch (Constants.gameMode)
         {
-            case Constants.GAME_MODE.Survival:
+            case Constants.GAME_MODE.SURVIVAL:
                 this.survivalRewards.SetActive(true);
                 this.titleLabel.text = Localization.Get("STR_SURVIVAL_REWARDS");
                 // Labels are shifted by the starting wave so they match the wave numbers the
@@ -60,8 +60,8 @@ public class RewardsScreen : MonoBehaviour {
                 this.wave16Prize.text = this.survivalMgr.waves[15].gemPrize.ToString();
                 this.wave24Prize.text = this.survivalMgr.waves[23].gemPrize.ToString();
                 break;
-            case Constants.GAME_MODE.Tournament:
-            case Constants.GAME_MODE.TutorialTournament:
+            case Constants.GAME_MODE.TOURNAMENT:
+            case Constants.GAME_MODE.TOURNAMENT_FREEPLAY:
                 this.tournamentRewards.SetActive(true);
                 this.titleLabel.text = Localization.Get("STR_TOURNAMENT_REWARDS");
                 this.winnerRewardLabel.text = Constants.TOURNAMENT_WINNER_REWARD.cost.ToString();

@@ -1064,26 +1064,26 @@ public class StoreItem : MonoBehaviour
 		bool labelCentred = false;
 		if (itemLevel <= 0)
 		{
-			if (itemCost.currency == ItemCost.CURRENCY_TYPE.BASIC)
+			if (itemCost.currency == ItemCost.CURRENCY_TYPE.GOLD)
 			{
 				if (coinSprite != null)
 				{
 					coinSprite.GetComponent<UISprite>().spriteName = "icon_coin";
 				}
 			}
-			else if (itemCost.currency == ItemCost.CURRENCY_TYPE.PREMIUM && coinSprite != null)
+			else if (itemCost.currency == ItemCost.CURRENCY_TYPE.GEM && coinSprite != null)
 			{
 				coinSprite.GetComponent<UISprite>().spriteName = "icon_gem";
 			}
 		}
-		else if (upgradeCost[itemLevel - 1].currency == ItemCost.CURRENCY_TYPE.BASIC)
+		else if (upgradeCost[itemLevel - 1].currency == ItemCost.CURRENCY_TYPE.GOLD)
 		{
 			if (coinSprite != null)
 			{
 				coinSprite.GetComponent<UISprite>().spriteName = "icon_coin";
 			}
 		}
-		else if (upgradeCost[itemLevel - 1].currency == ItemCost.CURRENCY_TYPE.PREMIUM && coinSprite != null)
+		else if (upgradeCost[itemLevel - 1].currency == ItemCost.CURRENCY_TYPE.GEM && coinSprite != null)
 		{
 			coinSprite.GetComponent<UISprite>().spriteName = "icon_gem";
 		}

@@ -157,7 +157,7 @@ public class TournamentItemCard : MonoBehaviour
             this.upgradeButtonLabel.transform.localPosition = new Vector3(upgradeButtonLabel.transform.localPosition.x, 12, upgradeButtonLabel.transform.localPosition.z);
             this.upgradeButtonCost.text = Constants.TOURNAMENT_UPGRADE_COST.cost.ToString();
             this.upgradeButtonCost.alpha = 1;
-            this.upgradeButtonCurrency.spriteName = Constants.TOURNAMENT_UPGRADE_COST.currency != ItemCost.CURRENCY_TYPE.COIN ? "icon_gem" : "icon_coin";
+            this.upgradeButtonCurrency.spriteName = Constants.TOURNAMENT_UPGRADE_COST.currency != ItemCost.CURRENCY_TYPE.GOLD ? "icon_gem" : "icon_coin";
             this.upgradeButtonCurrency.alpha = 1;
             this.upgradeStar.alpha = 0;
         }

@@ -67,7 +67,7 @@ public class TournamentManager : MonoBehaviour {
         }
 
         Debug.Log("TournamentStart 04");
-        this.player.SendMessage("Revive", new ItemCost(0, ItemCost.CURRENCY_TYPE.COIN));
+        this.player.SendMessage("Revive", new ItemCost(0, ItemCost.CURRENCY_TYPE.GOLD));
 
         Debug.Log("TournamentStart 05");
         EasyAnalytics.Instance.sendEventWith(Constants.ANALYTICS_CAT_TOURNAMENT, Constants.ANALYTICS_ACT_TOURNAMENT_STARTED, null, 1);
@@ -86,10 +86,10 @@ public class TournamentManager : MonoBehaviour {
     {
         // The tournament branch pays nothing here. Only the tutorial pays, at position 0, which
         // gives the others reward.
-        if (Constants.gameMode == Constants.GAME_MODE.Tournament)
+        if (Constants.gameMode == Constants.GAME_MODE.TOURNAMENT)
         {
         }
-        else if (Constants.gameMode == Constants.GAME_MODE.TutorialTournament)
+        else if (Constants.gameMode == Constants.GAME_MODE.TOURNAMENT_FREEPLAY)
         {
             GiveRewards(0);
         }
@@ -127,7 +127,7 @@ public class TournamentManager : MonoBehaviour {
             rewardAmount = Constants.TOURNAMENT_OTHERS_REWARD.cost;
         }
         // The currency follows the others reward even when the winner amount is paid.
-        if (Constants.TOURNAMENT_OTHERS_REWARD.currency == ItemCost.CURRENCY_TYPE.COIN) {
+        if (Constants.TOURNAMENT_OTHERS_REWARD.currency == ItemCost.CURRENCY_TYPE.GOLD) {
             Profile.AddGold(rewardAmount, true);
         } else {
             Profile.AddGem(rewardAmount, true);

@@ -323,7 +323,7 @@ public class SurvivalTests : GameTest
     [Theory] // Tournament job: a round's end (TournamentEnd) saves one more game, unlocks the draw and shows the reset store, whose play starts the
              // next round with the new draw's stats alone (the upgraded weapon's go); only the tutorial tournament pays (others reward)
     [InlineData(M.TOURNAMENT, 0)]
-    [InlineData(M.TutorialTournament, 100)]
+    [InlineData(M.TOURNAMENT_FREEPLAY, 100)]
     public void TournamentEndCountsGameAndResetsStore(M mode, int gold)
     {
         PlayerPrefs.SetInt(Games, 2);
