@@ -104,7 +104,7 @@ public class BootWorldTests : GameTest
         return c;
     }
 
-    // Job 1: boot saves the system's language, loads the inventory, makes the chest timers off, fetches ads, signs in, loads the scene.
+    // Boot saves the system's language, loads the inventory, makes the chest timers off, fetches ads, signs in, loads the scene.
     [Theory]
     [InlineData("pt-BR", "Portuguese", 0, "dungeon 1")]
     [InlineData("ja-JP", "Japanese", 1, "menu_new")]
@@ -140,7 +140,7 @@ public class BootWorldTests : GameTest
         Assert.Empty(errors);
     }
 
-    // Job 1: a failed rewarded ad shows "video not available"; a completed one doubles the free chest's rewards.
+    // A failed rewarded ad shows "video not available"; a completed one doubles the free chest's rewards.
     [Fact]
     public void BootRewardedAdFailureShowsPopupAndCompletionReachesChest()
     {
@@ -166,7 +166,7 @@ public class BootWorldTests : GameTest
         Assert.Empty(errors);
     }
 
-    // Job 2: the shipped worlds load with the parser's defaults and the matched exit and boss rooms.
+    // The shipped worlds load with the parser's defaults and the matched exit and boss rooms.
     [Fact]
     public void WorldsLoadWithParserDefaults()
     {
@@ -191,7 +191,7 @@ public class BootWorldTests : GameTest
         Assert.Empty(errors);
     }
 
-    // Job 2 rule: SaveLevelStars keeps only an improvement; the OI build pays one gem entry per new star.
+    // SaveLevelStars keeps only an improvement; the OI build pays one gem entry per new star.
     [Theory]
     [InlineData(false, 0)]
     [InlineData(true, 5)]
@@ -211,7 +211,7 @@ public class BootWorldTests : GameTest
         Assert.Equal(gems, PlayerPrefs.GetInt("gems"));
     }
 
-    // Job 2: SetEnemiesPrefabs2 fills the stages and tells "_Main Camera"; the level's goals reach "_portal".
+    // SetEnemiesPrefabs2 fills the stages and tells "_Main Camera"; the level's goals reach "_portal".
     [Fact]
     public void SetEnemiesPrefabsPreloadsOnCameraAndGoalsReachPortal()
     {
@@ -241,7 +241,7 @@ public class BootWorldTests : GameTest
         Assert.Empty(errors);
     }
 
-    // Job 3: the player entering the trigger is moved to the spawn point after the fade-out; tutorial 4 shows after the fade-in.
+    // The player entering the trigger is moved to the spawn point after the fade-out; tutorial 4 shows after the fade-in.
     [Fact]
     public void BossTeleportMovesPlayerAfterFadeThenShowsTutorial()
     {
@@ -284,7 +284,7 @@ public class BootWorldTests : GameTest
         return controller;
     }
 
-    // Job 4: in the first game each stairs event is sent once and the tutorial's steps show; after it, neither.
+    // In the first game each stairs event is sent once and the tutorial's steps show; after it, neither.
     [Fact]
     public void StairsEventsSentOnceInFirstGameOnly()
     {
@@ -321,7 +321,7 @@ public class BootWorldTests : GameTest
         void OnDisable() => disables++;
     }
 
-    // Job 5: the label's object goes off and on once per enable.
+    // The label's object goes off and on once per enable.
     [Fact]
     public void LabelRefreshTogglesObjectOncePerEnable()
     {
@@ -340,7 +340,7 @@ public class BootWorldTests : GameTest
         Assert.Empty(errors);
     }
 
-    // Job 6: the menu buttons follow the sign-in events; SignIn while signed in asks to confirm and Yes signs out, while
+    // The menu buttons follow the sign-in events; SignIn while signed in asks to confirm and Yes signs out, while
     // signed out it signs in; a destroyed menu's handlers no longer run.
     [Fact]
     public void ServicesMenuFollowsSignInAndConfirmsSignOut()
@@ -382,7 +382,7 @@ public class BootWorldTests : GameTest
         Assert.Empty(errors);
     }
 
-    // Job 6 rule: LeaderBoard submits kills and gold only above what was last submitted, then shows the boards.
+    // LeaderBoard submits kills and gold only above what was last submitted, then shows the boards.
     [Fact]
     public void LeaderBoardSubmitsOnlyAboveLastSubmitted()
     {
@@ -399,7 +399,7 @@ public class BootWorldTests : GameTest
         Assert.Equal(new[] { "leaderboards" }, PlayGameServices.shown);
     }
 
-    // Job 6 rule: the challenge button's look follows ChallengeManager.State.
+    // The challenge button's look follows ChallengeManager.State.
     [Theory]
     [InlineData(2, "games_matches")]
     [InlineData(0, "games_matches_green")]
@@ -411,7 +411,7 @@ public class BootWorldTests : GameTest
         Assert.Equal(sprite, Icon(button));
     }
 
-    // Job 7: a level opens once the level before it has stars; the card shows the world's name and its stars as "NN/24".
+    // A level opens once the level before it has stars; the card shows the world's name and its stars as "NN/24".
     [Fact]
     public void WorldCardOpensLevelsAfterStarredOnesAndShowsStars()
     {
@@ -439,7 +439,7 @@ public class BootWorldTests : GameTest
         Assert.Empty(errors);
     }
 
-    // Job 8: a world unlocks when the stars reach its requirement ("N star(s)" to go before); the saved world is selected and fills the level grid; a click saves it.
+    // A world unlocks when the stars reach its requirement ("N star(s)" to go before); the saved world is selected and fills the level grid; a click saves it.
     [Theory]
     [InlineData(9, "3 stars")]
     [InlineData(11, "1 star")]
@@ -474,7 +474,7 @@ public class BootWorldTests : GameTest
         Assert.Empty(errors);
     }
 
-    // Job 8 rule: a saved world that has its stars but is locked in the demo shows the unlock popup instead of being selected.
+    // A saved world that has its stars but is locked in the demo shows the unlock popup instead of being selected.
     [Fact]
     public void WorldCard2LockedBeyondStarsShowsUnlockPopup()
     {

@@ -12,7 +12,7 @@ public class ShopTests : ShopScene
         return s.GetComponentsInChildren<UIButtonState>(true).Where(b => b.isEnabled).Select(b => b.gameObject).ToArray();
     }
 
-    // Job 1: the purse shows on opening; a section lights only its button; NextButton goes items -> skills -> play.
+    // The purse shows on opening; a section lights only its button; NextButton goes items -> skills -> play.
     [Fact]
     public void StoreSwitchesSectionsAndNextButtonStartsPlay()
     {
@@ -36,7 +36,7 @@ public class ShopTests : ShopScene
         Assert.Empty(errors);
     }
 
-    // Job 1: chest countdown labels by clock and charges; FreeChest opens the dialog only with a charge.
+    // Chest countdown labels by clock and charges; FreeChest opens the dialog only with a charge.
     [Theory]
     [InlineData(true, 0, "03:59:5", "Free chest")]
     [InlineData(true, 2, "Open", "Free chest[2]")]
@@ -56,7 +56,7 @@ public class ShopTests : ShopScene
         Assert.Empty(errors);
     }
 
-    // Job 2: each SnapTo springs the panel to its section's first item.
+    // Each SnapTo springs the panel to its section's first item.
     [Theory]
     [InlineData("SnapToGold", 0)]
     [InlineData("SnapToGem", 1)]
@@ -75,7 +75,7 @@ public class ShopTests : ShopScene
         Assert.Empty(errors);
     }
 
-    // Job 2: from the store the sequence steps through its five entries and wraps; from the game it stays on the first.
+    // From the store the sequence steps through its five entries and wraps; from the game it stays on the first.
     [Fact]
     public void ScrollSequenceStepsAndWraps()
     {
@@ -93,7 +93,7 @@ public class ShopTests : ShopScene
         Assert.Equal(0f, Time.timeScale);
     }
 
-    // Job 3: buying charges and saves Owned; equipping swaps the equipped weapon and its stat modifiers.
+    // Buying charges and saves Owned; equipping swaps the equipped weapon and its stat modifiers.
     [Fact]
     public void WeaponBuyThenEquipReplacesTheEquippedOne()
     {
@@ -117,7 +117,7 @@ public class ShopTests : ShopScene
         Assert.Empty(errors);
     }
 
-    // Rule: a locked weapon shows the missing stars (singular/plural) and cannot be bought until totalStars reaches starsToUnlock.
+    // A locked weapon shows the missing stars (singular/plural) and cannot be bought until totalStars reaches starsToUnlock.
     [Theory]
     [InlineData(1, "2 stars")]
     [InlineData(2, "1 star")]
@@ -135,7 +135,7 @@ public class ShopTests : ShopScene
         Assert.Equal(overlay == null ? 400 : 500, Profile.gold);
     }
 
-    // Rule: not enough gold: the charge fails, a popup says so, nothing changes.
+    // Not enough gold: the charge fails, a popup says so, nothing changes.
     [Fact]
     public void NotEnoughGoldChangesNothing()
     {
@@ -151,7 +151,7 @@ public class ShopTests : ShopScene
         Assert.Equal("You need more gold.", PopUpManager.GetInstance().text);
     }
 
-    // Rules: a forge roll that fails still spends its stones; short of stones nothing is spent; MAX_ITEM_LEVEL is not upgraded.
+    // A forge roll that fails still spends its stones; short of stones nothing is spent; MAX_ITEM_LEVEL is not upgraded.
     [Theory]
     [InlineData(0, 5, 3, "Forge failed. Try again!")]
     [InlineData(0, 1, 1, "Not enough forgestones.")]
@@ -172,7 +172,7 @@ public class ShopTests : ShopScene
         Assert.Empty(errors);
     }
 
-    // Job 3: a consumable goes into a slot, then each buy adds one saved charge up to its max.
+    // A consumable goes into a slot, then each buy adds one saved charge up to its max.
     [Fact]
     public void ConsumableBuyAddsUpToMaxInItsSlot()
     {
@@ -191,7 +191,7 @@ public class ShopTests : ShopScene
         Assert.Empty(errors);
     }
 
-    // Job 3: a gold or gem pack asks billing, which answers unpaid: nothing is credited; packs are not registered.
+    // A gold or gem pack asks billing, which answers unpaid: nothing is credited; packs are not registered.
     [Theory]
     [InlineData(StoreItem.ItemType.Gold, "YOUR_GOLD_PRODUCT_ID_2")]
     [InlineData(StoreItem.ItemType.Gem, "YOUR_GEM_PRODUCT_ID_2")]
@@ -209,7 +209,7 @@ public class ShopTests : ShopScene
         Assert.Empty(errors);
     }
 
-    // Job 4: equip, auto-equip to the lowest free slot, unequip; in play a use takes a saved charge and counts, a timed one blocks its slot and stays in it.
+    // Equip, auto-equip to the lowest free slot, unequip; in play a use takes a saved charge and counts, a timed one blocks its slot and stays in it.
     [Fact]
     public void SlotsEquipAndUseInPlay()
     {
@@ -251,7 +251,7 @@ public class ShopTests : ShopScene
         Assert.Empty(errors);
     }
 
-    // Rule: an accessory's modifier is on while it sits in a slot, moves with it, and goes when it is unequipped.
+    // An accessory's modifier is on while it sits in a slot, moves with it, and goes when it is unequipped.
     [Fact]
     public void AccessoryModifierFollowsItsSlot()
     {
@@ -272,7 +272,7 @@ public class ShopTests : ShopScene
         Assert.Empty(errors);
     }
 
-    // Job 5 and rule: no charge, no chest; with one, opening spends it and pays the roll (doubled after the double-rewards
+    // No charge, no chest; with one, opening spends it and pays the roll (doubled after the double-rewards
     // video), each tap shows the next reward, the last closes; all while the store keeps the game paused.
     [Theory]
     [InlineData(false)]
@@ -316,7 +316,7 @@ public class ShopTests : ShopScene
         Assert.Empty(errors);
     }
 
-    // Rule: the same store item drawn twice pays the sum under one reward; a tap during the open animation spends no other charge.
+    // The same store item drawn twice pays the sum under one reward; a tap during the open animation spends no other charge.
     [Fact]
     public void DuplicateStoreDropAddsUp()
     {

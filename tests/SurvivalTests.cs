@@ -193,7 +193,7 @@ public class SurvivalTests : GameTest
 
     GameObject[] Active() => sm.enemies.Where(e => e != null && e.activeSelf).ToArray();
 
-    [Fact] // Survival job: the shipped waves load; a wave spawns its enemies at the spawn points, then its boss, pays and shows the post-wave screen
+    [Fact] // The shipped waves load; a wave spawns its enemies at the spawn points, then its boss, pays and shows the post-wave screen
     public void WaveSpawnsPaysAndShowsPostWaveScreen()
     {
         Scene(M.SURVIVAL);
@@ -217,7 +217,7 @@ public class SurvivalTests : GameTest
         Assert.Empty(errors);
     }
 
-    [Theory] // Survival job and SaveHighscore rule: dying shows the end screen with the three records, new ones marked and saved
+    [Theory] // Dying shows the end screen with the three records, new ones marked and saved
     [InlineData(0, 3599, 0, Rec, Rec, Rec)]
     [InlineData(1, 3599, 5, "1", Rec, "5")]
     [InlineData(1, 0, 1, "1", "00:00", Rec)]
@@ -240,7 +240,7 @@ public class SurvivalTests : GameTest
         Assert.Empty(errors);
     }
 
-    [Fact] // SaveHighscore rule: a record wave's time stays when the player dies in the next wave, later
+    [Fact] // A record wave's time stays when the player dies in the next wave, later
     public void RecordWaveThenDeathKeepsFasterTime()
     {
         PlayerPrefs.SetInt(Constants.SURVIVAL_BESTWAVE_KEY, 2);
@@ -256,7 +256,7 @@ public class SurvivalTests : GameTest
         Assert.Equal((3, sm.lastCompletedWaveTime), (PlayerPrefs.GetInt(Constants.SURVIVAL_BESTWAVE_KEY), PlayerPrefs.GetInt(Constants.SURVIVAL_BESTTIME_KEY)));
     }
 
-    [Theory] // Survival job: ReviveButton with enough gold charges it and resumes; short of gold nothing changes
+    [Theory] // ReviveButton with enough gold charges it and resumes; short of gold nothing changes
     [InlineData(100, 50, true)]
     [InlineData(49, 49, false)]
     public void ReviveNeedsGold(int gold, int left, bool revived)
@@ -271,7 +271,7 @@ public class SurvivalTests : GameTest
             (Profile.gold, sm.EndSurvivalScreen.activeSelf, sm.state, sm.remainingRevives, Time.timeScale));
     }
 
-    [Fact] // Survival job: RetryButton revives the player at the spawn point and shows the pre-run screen, whose play starts wave 1
+    [Fact] // RetryButton revives the player at the spawn point and shows the pre-run screen, whose play starts wave 1
     public void RetryStartsAgain()
     {
         Scene(M.SURVIVAL);
@@ -290,7 +290,7 @@ public class SurvivalTests : GameTest
         Assert.Empty(errors);
     }
 
-    [Theory] // Rules: a wave without a boss goes straight to POSTWAVE; tournament kills count 10; prizes are paid outside tournaments only
+    [Theory] // A wave without a boss goes straight to POSTWAVE; tournament kills count 10; prizes are paid outside tournaments only
     [InlineData(M.SURVIVAL, 2, 30)]
     [InlineData(M.TOURNAMENT, 20, 0)]
     public void WaveWithoutBossGoesToPostWave(M mode, int score, int gold)
@@ -303,7 +303,7 @@ public class SurvivalTests : GameTest
         Assert.Null(pc.boss);
     }
 
-    [Theory] // Rules: a wave brings out more than 6 of one type at once; the last wave ends survival with the end screen, or the tournament with TournamentEnd
+    [Theory] // A wave brings out more than 6 of one type at once; the last wave ends survival with the end screen, or the tournament with TournamentEnd
     [InlineData(false)]
     [InlineData(true)]
     public void LastWaveEndsTheRun(bool tournament)
@@ -320,7 +320,7 @@ public class SurvivalTests : GameTest
         Assert.Empty(errors);
     }
 
-    [Theory] // Tournament job: a round's end (TournamentEnd) saves one more game, unlocks the draw and shows the reset store, whose play starts the
+    [Theory] // A round's end (TournamentEnd) saves one more game, unlocks the draw and shows the reset store, whose play starts the
              // next round with the new draw's stats alone (the upgraded weapon's go); only the tutorial tournament pays (others reward)
     [InlineData(M.TOURNAMENT, 0)]
     [InlineData(M.TOURNAMENT_FREEPLAY, 100)]
@@ -342,7 +342,7 @@ public class SurvivalTests : GameTest
         Assert.Empty(errors);
     }
 
-    [Theory] // Tournament job and currency rule: GiveRewards pays 500 for position 1, else 100, always in gold (the others reward's currency)
+    [Theory] // GiveRewards pays 500 for position 1, else 100, always in gold (the others reward's currency)
     [InlineData(1, 500, "You won the tournament! Reward: 500")]
     [InlineData(3, 100, "You finished in place 3. Reward: 100")]
     [InlineData(0, 100, "Tournament over. Reward: 100")]
@@ -356,7 +356,7 @@ public class SurvivalTests : GameTest
         Assert.Empty(errors);
     }
 
-    [Fact] // Equip draw job: the first draw is free, a redraw costs 2 gems, and without them it fails
+    [Fact] // The first draw is free, a redraw costs 2 gems, and without them it fails
     public void FirstDrawFreeRedrawCostsGems()
     {
         Scene(M.TOURNAMENT);
@@ -371,7 +371,7 @@ public class SurvivalTests : GameTest
         Assert.Empty(errors);
     }
 
-    [Fact] // Equip draw rule: Init restores a locked draw, and the next draw is paid
+    [Fact] // Init restores a locked draw, and the next draw is paid
     public void InitRestoresLockedDraw()
     {
         PlayerPrefs.SetInt(Locked, 1);
@@ -383,7 +383,7 @@ public class SurvivalTests : GameTest
         Assert.Equal(0, Profile.gems);
     }
 
-    [Fact] // Equip draw rule: an upgrade is bought once per slot, needs its gold, and locks the redraw
+    [Fact] // An upgrade is bought once per slot, needs its gold, and locks the redraw
     public void UpgradeOncePerSlotLocksRedraw()
     {
         Scene(M.TOURNAMENT);
@@ -397,7 +397,7 @@ public class SurvivalTests : GameTest
         Assert.Equal(2, Profile.gems);
     }
 
-    [Theory] // Equip draw job: playing equips the drawn weapon and armor with their stats (level 0, or 1 upgraded), consumable (1, or 3
+    [Theory] // Playing equips the drawn weapon and armor with their stats (level 0, or 1 upgraded), consumable (1, or 3
              // upgraded, slot 0) and skill (level 1, or 2 upgraded, slot 3)
     [InlineData(false, 1, 1)]
     [InlineData(true, 3, 2)]
@@ -417,7 +417,7 @@ public class SurvivalTests : GameTest
         Assert.Empty(errors);
     }
 
-    [Fact] // Item card job: empty it shows the slot type and "?"; filled, the item's name, sprite and stats, every stat after a redraw; the upgrade button's two states
+    [Fact] // Empty it shows the slot type and "?"; filled, the item's name, sprite and stats, every stat after a redraw; the upgrade button's two states
     public void ItemCardShowsDrawAndUpgrade()
     {
         Scene(M.TOURNAMENT);
@@ -440,7 +440,7 @@ public class SurvivalTests : GameTest
         Assert.Empty(errors);
     }
 
-    [Fact] // Rewards screen job: the survival table shows the prizes of waves 8, 16 and 24
+    [Fact] // The survival table shows the prizes of waves 8, 16 and 24
     public void SurvivalRewardsTable()
     {
         Scene(M.SURVIVAL);
@@ -452,7 +452,7 @@ public class SurvivalTests : GameTest
         Assert.Empty(errors);
     }
 
-    [Theory] // Rewards screen job and currency rule: the special reward's progress; SpecialButton after 5 games pays 10 gems and resets the count
+    [Theory] // The special reward's progress; SpecialButton after 5 games pays 10 gems and resets the count
     [InlineData(4, 0, "Special reward: 4/5 games", "Special reward: 4/5 games")]
     [InlineData(5, 10, "Special reward ready!", "Special reward: 0/5 games")]
     public void SpecialRewardPaysAfterFiveGames(int games, int gems, string before, string after)
