@@ -285,8 +285,7 @@ public class DungeonManager : MonoBehaviour {
   /// </summary>
   public World findWorld(string worldId) {
     for (int i = 0; i < worlds.Count; i++) {
-      World world = worlds[i];
-      if (world.id.Equals(worldId)) {
+      if (worlds[i].id.Equals(worldId)) {
         return worlds[i];
       }
     }
@@ -308,13 +307,11 @@ public class DungeonManager : MonoBehaviour {
   /// gives level_03_world_w1. It returns 0 when nothing has been saved.
   /// </summary>
   public int GetLevelSave(int level, int worldNumber) {
-    int saveStars = PlayerPrefs.GetInt("level_0" + level + "_world_" + worlds[worldNumber].id);
-    return saveStars;
+    return PlayerPrefs.GetInt("level_0" + level + "_world_" + worlds[worldNumber].id);
   }
 
   public int GetLevelSave(int level, string worldID) {
-    int saveStars = PlayerPrefs.GetInt("level_0" + level + "_world_" + worldID);
-    return saveStars;
+    return PlayerPrefs.GetInt("level_0" + level + "_world_" + worldID);
   }
 
   public void GetLevelCompletionTime() {

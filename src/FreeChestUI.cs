@@ -298,9 +298,9 @@ public class FreeChestUI : Singleton<FreeChestUI>
                         }
 
                         // the first to indexes are from gold and gem
-                        var m_dropIndex = Loot.LootMath.GetDropRate(1000, m_roundrobin) + 2;
-                        var m_Drop = m_database.data[m_dropIndex];
-                        if (m_database.data[m_dropIndex].type == 1)
+                        var m_storeDropIndex = Loot.LootMath.GetDropRate(1000, m_roundrobin) + 2;
+                        var m_Drop = m_database.data[m_storeDropIndex];
+                        if (m_database.data[m_storeDropIndex].type == 1)
                         {
 
                             StoreItem m_storeItem = StoreItem.GetItem(m_Drop.id);

@@ -211,16 +211,14 @@ public class WorldCard2 : MonoBehaviour {
 			}
 
 			worldSelected = true;
-			Color tempColor = Color.white;
-			border.GetComponent<UISprite>().color = tempColor;
-			background.GetComponent<UISprite>().color = tempColor;
+			border.GetComponent<UISprite>().color = Color.white;
+			background.GetComponent<UISprite>().color = Color.white;
 			worldGrid.SelectWorld(worldIndex);
 			// Scrolls the panel to bring this card into view, with x clamped to the range -530 to
 			// 5 and y fixed at -112.
 			SpringPanel.Begin(draggablePanel.gameObject, new Vector3(Mathf.Clamp(-(transform.localPosition.x) + Screen.width/4f, -530, 5), -112 , draggablePanel.transform.localPosition.z), 5);
 			
-			string text = Localization.Get("STR_WORLD_NAME_0" + worldIndex);
-			worldGrid.selectedWorldName.text = text;
+			worldGrid.selectedWorldName.text = Localization.Get("STR_WORLD_NAME_0" + worldIndex);
 			PopulateGrid();
 			// The level grid must be filled before SelectLevel so the saved level's button is
 			// already set up.
