@@ -152,7 +152,7 @@ public class ItemSlots : MonoBehaviour {
     }
 
     // An item that is active in its slot stays there.
-    int currentSlot = System.Array.IndexOf(equippedItems, item);
+    int currentSlot = FindEquippedSlot(item);
     if(currentSlot >= 0 && itemInUse[currentSlot]){
       return;
     }
